@@ -1,0 +1,23 @@
+using evritra.mivenor.service.framework.services;
+using evritra.mivenor.service.framework.services.Device;
+using evritra.mivenor.service.framework.smartbase;
+using evritra.mivenor.service.framework.smartbase.Task;
+
+namespace evritra.mivenor.service.framework.smartdevice.Steps
+{
+    public class ReadDeviceMode : BaseStep
+    {
+        private string TAG => GetType().FullName;
+
+        public override void Run()
+        {
+            Device device = Recipe.Info.Args.Device;
+            // The connection source, not the device ID, is stored as the precondition.
+            string deviceID = device.ConnectSource.ToString();
+
+            SetPreCondition(deviceID);
+            // Passed follows whenever SetPreCondition returns.
+            Log.AddResult(Name, Result.Passed);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using evritra.themes.generic.ViewModels;
+
+namespace evritra.mivenor.service.evrirex.rescue.ViewModels
+{
+    public class ListBoxItemViewModel : RescueViewModelBase
+    {        
+    }
+}

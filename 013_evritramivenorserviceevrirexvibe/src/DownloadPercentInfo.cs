@@ -1,0 +1,15 @@
+namespace evritra.mivenor.service.evrirex.vibeflash
+{
+    public class DownloadPercentInfo
+    {
+        public double DownloadPrecent { get; set; }
+        public string DownloadSpeed { get; set; }
+
+        public override string ToString()
+        {
+            // Indexes 2 and 3 are fixed text, giving "Uninstall:<percent>,Uninstalling
+            // app...:<speed>".
+            return string.Format("{2}:{0},{3}:{1}", DownloadPrecent, DownloadSpeed, "Uninstall", "Uninstalling app...");
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using evritra.mivenor.service.framework.download.DownloadUnity;
+using evritra.mivenor.service.framework.services;
+using evritra.mivenor.service.framework.services.Download;
+
+namespace evritra.mivenor.service.evrirex.vibeflash
+{
+    /// <summary>
+    /// Adds nothing to StepBase; subclasses must implement Run.
+    /// </summary>
+    public abstract class WaitForDownloadAPKCmd : StepBase
+    {
+    }
+}

@@ -1,0 +1,56 @@
+using evritra.mivenor.service.common.utilities;
+using evritra.themes.generic.ViewModels;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace evritra.themes.generic.Controls
+{
+    public class OkWindow : EvritraPopupWindow
+    {
+        /// <summary>
+        /// Same setup as OkCancelWindow, but with the "defaultOKWindowTemplate" resource; despite
+        /// its name, GetDefaultOKCancelTemplate loads the OK-only template.
+        /// </summary>
+        public OkWindow(double contentWidth, double ContentHeight) : base(contentWidth, ContentHeight)
+        {
+            var viewModel = GetDefaultOKViewModel();
+            ViewModel = viewModel;
+            ContentControlTemplate = GetDefaultOKCancelTemplate();
+        }
+
+        /// <summary>
+        /// ShowDialog casts ViewModel to OKViewModel, so viewModel must be one.
+        /// </summary>
+        public OkWindow(OKViewModel viewModel, ControlTemplate contentControlTemplate) : base(viewModel, contentControlTemplate)
+        {
+
+        }
+
+        private OKViewModel GetDefaultOKViewModel()
+        {
+            return OKViewModel.DefaultValues();
+        }
+        private ControlTemplate GetDefaultOKCancelTemplate()
+        {
+            return ResManager.ComponentResources.SingleInstance.GetResource("defaultOKWindowTemplate") as ControlTemplate;
+        }
+
+        /// <summary>
+        /// An OK-only notice has no other outcome, so this returns true once the dialog has closed.
+        /// </summary>
+        public bool ShowDialog(System.IntPtr ownerHandler, string title, string content, string okButtonText, ImageSource iamge, bool forceEnable = true)
+        {
+            var vm = this.ViewModel as OKViewModel;
+            vm.Title = title;
+            vm.Content = content;
+            vm.OKButtonText = okButtonText;
+            vm.ContentIconImageSource = iamge;
+
+            var win = CreateWindow();
+
+            DialogWindowHelper.ShowDialog(win, ownerHandler, forceEnable);
+            return true;
+        }
+    }
+}
