@@ -31,9 +31,9 @@ namespace evritra.mivenor.service.framework.devicelistener.AdbAdptor
                 // According to the out put log, we know that the output message is 
                 // formatted like this: [ro.build.type]: [user]
                 // So we use the charactor "[ ]"  as the separator to split the info.
-                string[] lines = result.Split(new string[] { "\r\n\r\n" }, StringSplitOptions.RemoveEmptyEntries);
+                string[] lines = result.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
                 string[] info;
-                // Entries are blocks separated by a blank CRLF line. Splitting "[ro.build.type]:
+                // Each line is one entry, whatever its line ends. Splitting "[ro.build.type]:
                 // [user]" on the brackets gives exactly two parts. An empty value gives one part
                 // and is skipped, and the first value for a key wins.
                 foreach (var line in lines)
