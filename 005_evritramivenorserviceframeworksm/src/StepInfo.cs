@@ -1,5 +1,3 @@
-using evritra.mivenor.service.framework.smartbase;
-using evritra.mivenor.service.framework.smartdevice.Interfaces;
 
 namespace evritra.mivenor.service.framework.smartdevice
 {
@@ -11,7 +9,7 @@ namespace evritra.mivenor.service.framework.smartdevice
 
         public string Step { get; private set; }
 
-        public object Args { get; private set; }
+        public dynamic Args { get; private set; }
 
         /// <summary>
         /// Fields are read by name at runtime from the dynamic step object, so a missing member

@@ -4,8 +4,6 @@ using evritra.mivenor.service.framework.services.Device;
 using System;
 using System.Linq;
 using System.Threading;
-using evritra.mivenor.service.framework.smartdevice.Interfaces;
-using evritra.mivenor.service.framework.smartbase;
 
 namespace evritra.mivenor.service.framework.smartdevice
 {

@@ -1,7 +1,7 @@
 using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.common.utilities;
 using System;
-using static Smart.DeviceOperator;
+using static evritra.mivenor.service.framework.smartdevice.Smart.DeviceOperator;
 using Device = evritra.mivenor.service.framework.services.Device.Device;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps

@@ -1,6 +1,5 @@
 using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.framework.smartdevice.Smart;
-using evritra.mivenor.service.framework.smartdevice.Smart.Tool;
 using Device = evritra.mivenor.service.framework.services.Device.Device;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps

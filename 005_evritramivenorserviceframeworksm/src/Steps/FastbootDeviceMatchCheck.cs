@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.common.utilities;
 using evritra.mivenor.service.framework.services.Device;
-using evritra.mivenor.service.framework.smartdevice.MessageInterface;
-using evritra.mivenor.service.framework.smartdevice.SmartMessageSchema;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps
 {

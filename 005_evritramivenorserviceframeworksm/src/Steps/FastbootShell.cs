@@ -4,7 +4,6 @@ using System.Linq;
 using evritra.mivenor.service.common.log;
 
 using evritra.mivenor.service.framework.services.Device;
-using evritra.mivenor.service.framework.services.Shell;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps
 {

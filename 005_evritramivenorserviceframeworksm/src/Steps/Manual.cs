@@ -1,7 +1,4 @@
 using evritra.mivenor.service.framework.services;
-using evritra.mivenor.service.framework.smartbase;
-using evritra.mivenor.service.framework.smartbase.Task;
-using evritra.mivenor.service.framework.smartdevice.Utilities;
 using System.Collections.Generic;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps

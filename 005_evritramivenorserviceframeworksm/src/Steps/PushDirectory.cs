@@ -1,7 +1,5 @@
 using evritra.mivenor.service.framework.services;
 using evritra.mivenor.service.framework.services.Device;
-using evritra.mivenor.service.framework.smartbase;
-using evritra.mivenor.service.framework.smartbase.Task;
 using System.IO;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps

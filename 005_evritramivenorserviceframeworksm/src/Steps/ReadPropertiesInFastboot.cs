@@ -5,7 +5,6 @@ using evritra.mivenor.service.common.log;
 using System.Collections.Generic;
 using System;
 using System.Threading;
-using evritra.mivenor.service.framework.smartbase;
 using System.Linq;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 
 using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.framework.services;
-using evritra.mivenor.service.framework.smartbase;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps
 {

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 
 using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.framework.services;
-using evritra.mivenor.service.framework.smartbase;
 
 namespace evritra.mivenor.service.framework.smartdevice.Steps
 {
@@ -12,7 +11,7 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
         public override void Run()
         {
             // prompt using user confirm result
-            var prompt = Info.Args.PromptText.ToString();
+            string prompt = Info.Args.PromptText.ToString();
             string image = string.Empty; 
             if (Info.Args.Image != null)
                 image = Info.Args.Image.ToString();

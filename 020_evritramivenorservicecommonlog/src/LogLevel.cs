@@ -1,0 +1,10 @@
+namespace evritra.mivenor.service.common.log
+{
+    public enum LogLevel
+    {
+        NORMAL,
+        INFO,
+        High,
+        ERROR
+    }
+}
