@@ -11,5 +11,15 @@ namespace evritra.mivenor.service.common.utilities
         {
             return JsonConvert.DeserializeObject(json ?? string.Empty);
         }
+
+        public static T DeserializeJson2Object<T>(string json)
+        {
+            return JsonConvert.DeserializeObject<T>(json);
+        }
+
+        public static string SerializeObject2Json(object value)
+        {
+            return JsonConvert.SerializeObject(value);
+        }
     }
 }

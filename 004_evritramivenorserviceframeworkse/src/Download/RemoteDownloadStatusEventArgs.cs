@@ -8,5 +8,7 @@ namespace evritra.mivenor.service.framework.services.Download
     public class RemoteDownloadStatusEventArgs : EventArgs
     {
         public string FileUrl { get; set; }
+
+        public DownloadStatus Status { get; set; }
     }
 }
