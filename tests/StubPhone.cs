@@ -19,7 +19,7 @@ namespace tests
             Directory.CreateDirectory(Dir);
             Write("mode", mode);
             Write("serial", "EVR0000001");
-            Write("props", "ro.product.model=EVR X1\nro.product.brand=evritra\nro.product.name=evrx1\nro.product.device=x1\n"
+            Write("props", "ro.product.model=EVR X1\nro.product.brand=evritra\ngsm.serial=PNQ07YC1234567890A\nro.product.name=evrx1\nro.product.device=x1\n"
                 + "ro.serialno=EVR0000001\nro.hardware=qcom\nro.product.ota.model=EVRX1_ROW\n"
                 + "ro.build.version.incremental=X1_S100\nro.build.customer-version=X1_S100_CUST\nro.build.version.release=6.0\n");
             Write("imei", "862000000000011");

@@ -172,7 +172,7 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceListener
                     // is set, when it is the current device coming back from Disconnected in any
                     // state but Unauthorized, or when it is online and its serial equals ChangeID.
                     if (string.IsNullOrEmpty(services.Device.Device.Instance.ID) || 
-                        (services.Device.Device.Instance.ID == item.Key && services.Device.Device.Instance.CurrentStatus == services.Device.DeviceStatus.Disconnected && data.State != DeviceStateEx.Unauthorized)||
+                        (services.Device.Device.Instance.ID == item.Key && services.Device.Device.Instance.CurrentStatus == services.Device.DeviceStatus.WM_DEVICE_OFFLINE && data.State != DeviceStateEx.Unauthorized)||
                         (data.State==DeviceStateEx.Online && services.Device.Device.Instance.ChangeID == data.Serial)
                         )
                     {

@@ -8,6 +8,11 @@ namespace evritra.mivenor.service.framework.services.Device
     {
         private static readonly Device instance = new Device();
 
+        public Device()
+        {
+            CurrentStatus = DeviceStatus.WM_DEVICE_OFFLINE;
+        }
+
         public static Device Instance
         {
             get { return instance; }
@@ -28,5 +33,10 @@ namespace evritra.mivenor.service.framework.services.Device
         public ConnectionSourceFlag ConnectSource { get; set; }
 
         public DeviceStatus CurrentStatus { get; set; }
+
+        /// <summary>
+        /// The phone as read on adb; null while it is not online there.
+        /// </summary>
+        public IAndroidDevice AndroidDevice { get; set; }
     }
 }

@@ -5,7 +5,6 @@ namespace evritra.mivenor.service.framework.services.Device
     /// </summary>
     public enum DeviceStatus
     {
-        Disconnected,
         Online,
         OTA,
         DEVICE_ONLINE,

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace evritra.mivenor.service.framework.services.Device
+{
+    /// <summary>
+    /// The serials of the phones online on adb now.
+    /// </summary>
+    public class DeviceConnectionManager
+    {
+        public List<string> ConntectedDevices { get; private set; }
+
+        public DeviceConnectionManager()
+        {
+            ConntectedDevices = new List<string>();
+        }
+    }
+}
