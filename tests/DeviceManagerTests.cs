@@ -4,7 +4,7 @@ using evritra.mivenor.service.framework.devicemgt.DeviceListener;
 using evritra.mivenor.service.framework.devicemgt.DeviceOperator;
 using evritra.mivenor.service.framework.services.Device;
 using Xunit;
-using DeviceManager = evritra.mivenor.service.framework.services.Device.DeviceManager;
+using DeviceManager = evritra.mivenor.service.framework.services.DeviceManager;
 
 namespace tests
 {

@@ -6,7 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using evritra.mivenor.service.common.webservices;
-using evritra.mivenor.service.framework.download;
+using evritra.mivenor.service.framework.services;
 using evritra.mivenor.service.framework.services.Download;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;

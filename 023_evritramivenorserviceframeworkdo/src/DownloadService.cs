@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System.Threading;
 using System.Threading.Tasks;
 using evritra.mivenor.service.common.log;
+using evritra.mivenor.service.framework.services;
 using evritra.mivenor.service.framework.services.Download;
 
 namespace evritra.mivenor.service.framework.download

@@ -1,7 +1,8 @@
 using System;
+using evritra.mivenor.service.framework.download;
 using evritra.mivenor.service.framework.services.Download;
 
-namespace evritra.mivenor.service.framework.download
+namespace evritra.mivenor.service.framework.services
 {
     /// <summary>
     /// The program's downloads: DownloadService takes the files, and DownloadStatusChanged tells

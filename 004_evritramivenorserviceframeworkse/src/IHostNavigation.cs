@@ -4,7 +4,7 @@ namespace evritra.mivenor.service.framework.services
     /// 管理界面导航器服务
     /// 包含：页面跳转
     /// </summary>
-    public interface IHostNavigaion
+    public interface IHostNavigation
     {
         /// <summary>
         /// 跳转UI

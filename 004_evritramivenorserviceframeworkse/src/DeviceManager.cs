@@ -2,10 +2,11 @@ using System;
 using evritra.mivenor.service.evrirex.flash.common;
 using evritra.mivenor.service.framework.devicelistener.AdbAdptor;
 using evritra.mivenor.service.framework.devicemgt.DeviceOperator;
+using evritra.mivenor.service.framework.services.Device;
 using Scanner = evritra.mivenor.service.framework.devicemgt.DeviceListener.DeviceManager;
 using DeviceArgs = evritra.mivenor.service.framework.devicemgt.DeviceListener.DeviceArgs;
 
-namespace evritra.mivenor.service.framework.services.Device
+namespace evritra.mivenor.service.framework.services
 {
     /// <summary>
     /// The phone the plug-ins work on, as the device scan finds it: a phone that comes online on
@@ -23,16 +24,16 @@ namespace evritra.mivenor.service.framework.services.Device
 
         public event EventHandler<DeviceEventHandlerArgs> DeviceStatusChanged;
 
-        public Device CurrentDevice
+        public Device.Device CurrentDevice
         {
-            get { return Device.Instance; }
+            get { return Device.Device.Instance; }
         }
 
         public DeviceConnectionManager DeviceConnectionManager { get; private set; }
 
         public DeviceInfoModel GetConnectDevcieInfo()
         {
-            return new DeviceInfoModel { Status = Device.Instance.CurrentStatus };
+            return new DeviceInfoModel { Status = Device.Device.Instance.CurrentStatus };
         }
 
         /// <summary>
@@ -40,8 +41,8 @@ namespace evritra.mivenor.service.framework.services.Device
         /// </summary>
         public void FirDeviceStatusChanged()
         {
-            DeviceStatus status = Device.Instance.CurrentStatus;
-            DeviceStatusChanged?.Invoke(this, new DeviceEventHandlerArgs(Device.Instance, status, status));
+            DeviceStatus status = Device.Device.Instance.CurrentStatus;
+            DeviceStatusChanged?.Invoke(this, new DeviceEventHandlerArgs(Device.Device.Instance, status, status));
         }
 
         /// <summary>
@@ -68,7 +69,7 @@ namespace evritra.mivenor.service.framework.services.Device
         {
             DeviceArgs args = (DeviceArgs)e;
             DeviceDataEx data = (DeviceDataEx)args.Data;
-            Device device = Device.Instance;
+            Device.Device device = Device.Device.Instance;
             DeviceEventHandlerArgs change;
             lock (locker)
             {
