@@ -37,7 +37,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
             name.Name = "InvokeFun";
             // A new dynamic assembly is defined on every call and is never unloaded, so each
             // invocation adds one to the AppDomain.
-            ModuleBuilder moduleBuilder = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run).DefineDynamicModule("InvokeDll");
+            ModuleBuilder moduleBuilder = AssemblyBuilder.DefineDynamicAssembly(name, AssemblyBuilderAccess.Run).DefineDynamicModule("InvokeDll");
             ILGenerator iLGenerator = moduleBuilder.DefineGlobalMethod("Init", MethodAttributes.FamANDAssem | MethodAttributes.Family | MethodAttributes.Static, Type_Return, TypeArray_ParameterType).GetILGenerator();
             for (int i = 0; i < ObjArray_Parameter.Length; i++)
             {

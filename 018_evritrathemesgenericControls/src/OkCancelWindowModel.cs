@@ -1,21 +1,27 @@
 using evritra.mivenor.service.common.utilities;
 using evritra.themes.generic.ViewModels;
+using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Interop;
 using System.Windows.Media;
 
 namespace evritra.themes.generic.Controls
 {
-    public class OkCancelWindow : EvritraPopupWindow
+    public class OkCancelWindowModel : EvritraPopupWindow
     {
+        public OkCancelWindowModel() : this(double.NaN, double.NaN)
+        {
+        }
+
         /// <summary>
         /// Builds a popup with the default OK/cancel view model and the
         /// "defaultOKCancelWindowTemplate" resource; if that resource is missing or not a
         /// ControlTemplate, the template is null.
         /// </summary>
-        public OkCancelWindow(double contentWidth, double ContentHeight) : base(contentWidth, ContentHeight)
+        public OkCancelWindowModel(double contentWidth, double ContentHeight) : base(contentWidth, ContentHeight)
         {
-            var viewModel = GetDefaultOkCancelViewModel();
+            var viewModel = GetDefaultViewModel();
             ViewModel = viewModel;
             ContentControlTemplate = GetDefaultOKCancelTemplate();
         }
@@ -23,7 +29,7 @@ namespace evritra.themes.generic.Controls
         /// Uses the caller's view model and template as given; ShowDialog and Show cast ViewModel
         /// to OKCancelViewModel, so another type makes them throw.
         /// </summary>
-        public OkCancelWindow(OKCancelViewModel viewModel, ControlTemplate contentControlTemplate)
+        public OkCancelWindowModel(OKCancelViewModel viewModel, ControlTemplate contentControlTemplate)
             : base(viewModel, contentControlTemplate)
         {
 
@@ -31,7 +37,7 @@ namespace evritra.themes.generic.Controls
 
 
 
-        private OKCancelViewModel GetDefaultOkCancelViewModel()
+        protected virtual ViewModelBase GetDefaultViewModel()
         {
             return OKCancelViewModel.DefaultValues();
         }
@@ -44,6 +50,32 @@ namespace evritra.themes.generic.Controls
         /// contentKey is a resource key, not text: FindResource throws if the key is not found, and
         /// a non-string resource yields null content.
         /// </summary>
+        /// <summary>
+        /// Fills the view model and makes the window; vm is the view model it shows.
+        /// </summary>
+        public EvritraPopupWindow CreateWindow(string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge, out OKCancelViewModel vm)
+        {
+            vm = this.ViewModel as OKCancelViewModel;
+            vm.Title = title;
+            vm.Content = content;
+            vm.CancelButtonText = cancelButtonText;
+            vm.OKButtonText = okButtonText;
+            vm.ContentIconImageSource = iamge;
+
+            return CreateWindow();
+        }
+
+        /// <summary>
+        /// As above, with the window owned by the window of ownerHandler.
+        /// </summary>
+        public EvritraPopupWindow CreateWindow(IntPtr ownerHandler, string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge)
+        {
+            OKCancelViewModel vm;
+            var win = CreateWindow(title, content, cancelButtonText, okButtonText, iamge, out vm);
+            new WindowInteropHelper(win).Owner = ownerHandler;
+            return win;
+        }
+
         public bool ShowConfirmDialog(string contentKey)
         {
 

@@ -2,17 +2,22 @@ using evritra.mivenor.service.common.utilities;
 using evritra.themes.generic.ViewModels;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Interop;
 using System.Windows.Media;
 
 namespace evritra.themes.generic.Controls
 {
-    public class OkWindow : EvritraPopupWindow
+    public class OkWindowModel : EvritraPopupWindow
     {
+        public OkWindowModel() : this(double.NaN, double.NaN)
+        {
+        }
+
         /// <summary>
         /// Same setup as OkCancelWindow, but with the "defaultOKWindowTemplate" resource; despite
         /// its name, GetDefaultOKCancelTemplate loads the OK-only template.
         /// </summary>
-        public OkWindow(double contentWidth, double ContentHeight) : base(contentWidth, ContentHeight)
+        public OkWindowModel(double contentWidth, double ContentHeight) : base(contentWidth, ContentHeight)
         {
             var viewModel = GetDefaultOKViewModel();
             ViewModel = viewModel;
@@ -22,7 +27,7 @@ namespace evritra.themes.generic.Controls
         /// <summary>
         /// ShowDialog casts ViewModel to OKViewModel, so viewModel must be one.
         /// </summary>
-        public OkWindow(OKViewModel viewModel, ControlTemplate contentControlTemplate) : base(viewModel, contentControlTemplate)
+        public OkWindowModel(OKViewModel viewModel, ControlTemplate contentControlTemplate) : base(viewModel, contentControlTemplate)
         {
 
         }
@@ -34,6 +39,27 @@ namespace evritra.themes.generic.Controls
         private ControlTemplate GetDefaultOKCancelTemplate()
         {
             return ResManager.ComponentResources.SingleInstance.GetResource("defaultOKWindowTemplate") as ControlTemplate;
+        }
+
+        /// <summary>
+        /// Fills the view model and makes the window, owned by the window of ownerHandler. With
+        /// forceEnable the owner is enabled again when the window closes, as ShowDialog does.
+        /// </summary>
+        public EvritraPopupWindow CreateWindow(System.IntPtr ownerHandler, string title, string content, string okButtonText, ImageSource iamge, bool forceEnable)
+        {
+            var vm = this.ViewModel as OKViewModel;
+            vm.Title = title;
+            vm.Content = content;
+            vm.OKButtonText = okButtonText;
+            vm.ContentIconImageSource = iamge;
+
+            var win = CreateWindow();
+            new WindowInteropHelper(win).Owner = ownerHandler;
+            if (forceEnable)
+            {
+                win.Closed += (sender, e) => DialogWindowHelper.EnableWindow(ownerHandler, true);
+            }
+            return win;
         }
 
         /// <summary>

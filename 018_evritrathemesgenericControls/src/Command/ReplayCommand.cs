@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Input;
+
+namespace evritra.themes.generic.Command
+{
+    /// <summary>
+    /// A command that hands its parameter to an action.
+    /// </summary>
+    public class ReplayCommand : ICommand
+    {
+        private readonly Action<object> execute;
+
+        public ReplayCommand(Action<object> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { CommandManager.RequerySuggested += value; }
+            remove { CommandManager.RequerySuggested -= value; }
+        }
+
+        public bool CanExecute(object parameter)
+        {
+            return true;
+        }
+
+        public void Execute(object parameter)
+        {
+            execute(parameter);
+        }
+    }
+}
