@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using evritra.mivenor.service.common.webservices;
+using evritra.mivenor.service.common.webservices.Entity;
 using evritra.mivenor.service.framework.services;
 using evritra.mivenor.service.framework.services.Download;
 using Microsoft.AspNetCore.Builder;
@@ -88,6 +89,22 @@ namespace tests
             JObject question = (JObject)Call("webservice_resources", new Dictionary<string, string> { { "modelName", "XT1900-1" } });
             Assert.Equal("roCarrier", (string)question["ParamProperty"]["PropertyValue"]);
             Assert.Equal(new[] { "retus", "reteu" }, question["ParamValues"].Values<string>());
+        }
+
+        [Fact]
+        public void UpdateConfigFitsOnlyItsPhone()
+        {
+            evritra.mivenor.service.common.webservices.Services.Device service = new evritra.mivenor.service.common.webservices.Services.Device();
+            DeviceRequest request = new DeviceRequest { brand = "evritra", modelName = "XT1900-1", hwcode = "07", carrier = "GSM" };
+
+            DeviceInfo config = service.VibeFlashConfig(request);
+            Assert.Equal("/sdcard", config.PushPath);
+            Assert.True(config.PushPathType);
+            Assert.Equal("smarttool.apk", config.Resources[0].ResourceName);
+            Assert.True(config.Resources[0].NeedSysPermission);
+
+            request.hwcode = "08";
+            Assert.Null(service.VibeFlashConfig(request));
         }
 
         [Fact]

@@ -1,17 +1,12 @@
 using GoogleAnalytics;
 using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.common.utilities;
-using evritra.mivenor.service.framework.download.DownloadUnity;
 using evritra.mivenor.service.framework.services;
 using evritra.mivenor.service.framework.services.Download;
 using evritra.mivenor.service.evrirex.vibeflash.Adb;
 using evritra.mivenor.service.evrirex.vibeflash.Business;
-using evritra.mivenor.service.evrirex.vibeflash.Business.TypeEnum;
 using evritra.mivenor.service.evrirex.vibeflash.common;
-using evritra.mivenor.service.evrirex.vibeflash.Logger.Mode;
 using evritra.mivenor.service.common.webservices;
-using evritra.mivenor.service.common.webservices.vibe;
-using evritra.mivenor.service.evrirex.vibeflash.Modules;
 namespace evritra.mivenor.service.evrirex.vibeflash
 {
     /// <summary>

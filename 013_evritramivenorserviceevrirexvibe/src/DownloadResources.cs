@@ -4,7 +4,6 @@ using evritra.mivenor.service.evrirex.vibeflash.common;
 using evritra.mivenor.service.evrirex.vibeflash.Business;
 using evritra.mivenor.service.common.log;
 using System.Collections.Generic;
-using evritra.mivenor.service.common.webservices.WebService;
 using System.Diagnostics;
 using System.Windows;
 using System.Linq;
@@ -217,12 +216,15 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 {
                     case DownloadStatus.Downloading:
                     case DownloadStatus.Idle:
+                    case DownloadStatus.Started:
                         break;
                     // Verifying counts as success here, so the workflow can resume before
                     // verification ends.
                     case DownloadStatus.Completed:
                     case DownloadStatus.Verifying:
                     case DownloadStatus.VerifyCompleted:
+                    case DownloadStatus.Finished:
+                    case DownloadStatus.AlreadyFinished:
                         HandleDownlaodSuccessStatus();
                         break;
 
@@ -238,6 +240,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     case DownloadStatus.VerifyFailedWithInComplete:
                     case DownloadStatus.VerifyFailedWithFileDeleted:
                     case DownloadStatus.NetSpeedSlow:
+                    case DownloadStatus.Failed:
+                    case DownloadStatus.UnzipFailed:
+                    case DownloadStatus.Cancelled:
                         // A single failed file ends the whole step.
                         HandleDownloadFailedStatus(e);
                         break;
@@ -256,7 +261,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             // report Completed, Verifying or VerifyCompleted.
             int successTaskCount = this.taskMapping.Where(
                 (m) => (m.Value.DownlaodResult != null &&
-                (m.Value.DownlaodResult.Status == DownloadStatus.Completed || m.Value.DownlaodResult.Status == DownloadStatus.Verifying || m.Value.DownlaodResult.Status == DownloadStatus.VerifyCompleted))
+                (m.Value.DownlaodResult.Status == DownloadStatus.Completed || m.Value.DownlaodResult.Status == DownloadStatus.Verifying || m.Value.DownlaodResult.Status == DownloadStatus.VerifyCompleted
+                || m.Value.DownlaodResult.Status == DownloadStatus.Finished || m.Value.DownlaodResult.Status == DownloadStatus.AlreadyFinished))
             ).Count();
             int totalCount = this.taskMapping.Count;
             if (successTaskCount == totalCount)//StartToFlash
@@ -274,8 +280,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 foreach (var kvItem in this.taskMapping)
                 {
                     // Reads the status on DownloadParams, not the recorded event. Only tasks still
-                    // Downloading or Idle are stopped.
-                    if (kvItem.Value.DownloadParams.Status == DownloadStatus.Downloading || kvItem.Value.DownloadParams.Status == DownloadStatus.Idle)
+                    // Downloading, Idle or Started are stopped.
+                    if (kvItem.Value.DownloadParams.Status == DownloadStatus.Downloading || kvItem.Value.DownloadParams.Status == DownloadStatus.Idle || kvItem.Value.DownloadParams.Status == DownloadStatus.Started)
                     {
                         VibleFlashContext.SingleInstance.DownloadManager.DownloadService.Stop(kvItem.Key);
                     }

@@ -3,9 +3,7 @@ using evritra.mivenor.service.common.utilities;
 using evritra.mivenor.service.evrirex.vibeflash;
 using evritra.mivenor.service.evrirex.vibeflash.Business;
 using evritra.mivenor.service.evrirex.vibeflash.Device;
-using evritra.mivenor.service.evrirex.vibeflash.StepEntity;
 using evritra.mivenor.service.evrirex.vibeflash.common;
-using evritra.mivenor.service.server;
 using System;
 
 namespace evritra.mivenor.service.evrirex.vibeflash

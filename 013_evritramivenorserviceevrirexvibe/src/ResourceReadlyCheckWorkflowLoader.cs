@@ -4,10 +4,7 @@ using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.evrirex.vibeflash.Business;
 using evritra.mivenor.service.evrirex.vibeflash.common;
 using evritra.mivenor.service.evrirex.vibeflash.Device;
-using evritra.mivenor.service.evrirex.vibeflash.Step;
-using evritra.mivenor.service.server;
 using evritra.mivenor.service.common.utilities;
-using evritra.mivenor.service.evrirex.vibeflash.StepEntity;
 
 namespace evritra.mivenor.service.evrirex.vibeflash
 {

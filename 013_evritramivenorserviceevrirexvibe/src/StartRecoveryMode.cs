@@ -1,14 +1,11 @@
 using System;
 using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.common.utilities;
-using evritra.mivenor.service.framework.download.DownloadUnity;
 using evritra.mivenor.service.framework.services;
 using evritra.mivenor.service.framework.services.Download;
 using evritra.mivenor.service.evrirex.vibeflash.Adb;
 using evritra.mivenor.service.evrirex.vibeflash.Business;
-using evritra.mivenor.service.evrirex.vibeflash.Business.TypeEnum;
 using evritra.mivenor.service.evrirex.vibeflash.common;
-using evritra.mivenor.service.evrirex.vibeflash.Logger.Mode;
 
 namespace evritra.mivenor.service.evrirex.vibeflash
 {

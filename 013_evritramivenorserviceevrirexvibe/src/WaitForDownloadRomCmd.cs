@@ -1,4 +1,3 @@
-using evritra.mivenor.service.framework.download.DownloadUnity;
 using evritra.mivenor.service.framework.services;
 using evritra.mivenor.service.framework.services.Download;
 

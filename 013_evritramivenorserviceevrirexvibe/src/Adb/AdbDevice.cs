@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using evritra.mivenor.service.framework.devicelistener.AdbAdptor;
 
 namespace evritra.mivenor.service.evrirex.vibeflash.Adb
 {

@@ -4,6 +4,7 @@ using System.Windows.Media;
 using evritra.mivenor.service.framework.smartdevice;
 using evritra.themes.generic;
 using evritra.themes.generic.Controls;
+using evritra.themes.generic.ResManager;
 using evritra.themes.generic.ViewModels;
 
 namespace evritra.mivenor.service.evrirex.vibeflash.Business
@@ -38,7 +39,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             ControlTemplate contentControlTemplate = ComponentResources.SingleInstance.GetResource("defaultOKWindowTemplate") as ControlTemplate;
             switch (buttonStyle)
             {
-                case ButtonStyle.CustomButton:
+                case ButtonStyle.ZERO:
                     contentControlTemplate = VibeFlashComponentResources.SingleInstance.GetResource("defaultDeviceOperationAutoOKWindowTemplate1") as ControlTemplate;
                     OKCancelViewModel viewModel = this.ViewModel as OKCancelViewModel;
                     viewModel.CancelButtonBackground = new ImageBrush
@@ -50,10 +51,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                         ImageSource = ComponentResources.SingleInstance.GetResource("drawingImage_close_mouseover") as ImageSource
                     };
                     break;
-                case ButtonStyle.OKButton:
+                case ButtonStyle.One:
                     contentControlTemplate = ComponentResources.SingleInstance.GetResource("defaultOKWindowTemplate") as ControlTemplate;
                     break;
-                case ButtonStyle.BothButton:
+                case ButtonStyle.Two:
                     contentControlTemplate = ComponentResources.SingleInstance.GetResource("defaultOKCancelWindowTemplate") as ControlTemplate;
                     break;
                 default:

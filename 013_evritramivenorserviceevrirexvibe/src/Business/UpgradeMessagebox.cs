@@ -8,6 +8,7 @@ using evritra.mivenor.service.framework.smartdevice;
 using evritra.mivenor.service.evrirex.flash.common;
 using evritra.mivenor.service.evrirex.hostproxy;
 using evritra.themes.generic;
+using evritra.themes.generic.Component;
 using evritra.themes.generic.Controls;
 using evritra.themes.generic.ViewModels;
 
@@ -58,8 +59,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             {
                 _image = Strring2ImageSource(image);
 
-                _win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonStyle.CustomButton).CreateWindow(title, content, "", "", _image, out _model);
-                HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, Component.HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
+                _win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonStyle.ZERO).CreateWindow(title, content, "", "", _image, out _model);
+                HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
                             .ProcessWithMask(() =>
                             {
                                 _win.Show();
@@ -91,7 +92,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             {
                 ImageSource _img = VibeFlashComponentResources.SingleInstance.GetResource("warryImage") as ImageSource;
                 _win = new DeviceOperationWindowModel().InitializeMaualOKWindowEx().CreateWindow(title, content, "", "OK", _img, out _model);
-                HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, Component.HostMaskLayerWrapper.CloseMaskOperation.OperationPendent)
+                HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationPendent)
                             .ProcessWithMask(() =>
                             {
                                 _win.ShowDialog();
@@ -114,8 +115,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             OKCancelViewModel _model = null;
             FlashContext.SingleInstance.CurrentDispatcher.BeginInvoke(new Action(() =>
             {
-                _win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonStyle.CustomButton).CreateWindow(show_title, show_content, "", "", Strring2ImageSource(image), out _model);
-                HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, Component.HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
+                _win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonStyle.ZERO).CreateWindow(show_title, show_content, "", "", Strring2ImageSource(image), out _model);
+                HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
                             .ProcessWithMask(() =>
                             {
                                 _win.Show();
@@ -169,21 +170,21 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                 string _rightAction = string.Empty;
                 switch (ButtonType)
                 {
-                    case ButtonStyle.OKButton:
+                    case ButtonStyle.One:
                         _leftAction = buttonContentEx[0];
                         break;
-                    case ButtonStyle.BothButton:
+                    case ButtonStyle.Two:
                         _leftAction = buttonContentEx[0];
                         _rightAction = buttonContentEx[1];
                         break;
-                    case ButtonStyle.CustomButton:
+                    case ButtonStyle.ZERO:
 
                         break;
                     default:
                         break;
                 }
                 EvritraPopupWindow _win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonType).CreateWindow(FlashContext.SingleInstance.HostMainWindowHandle, init_title, init_content, _rightAction, _leftAction, Strring2ImageSource(image));
-                HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, Component.HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
+                HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
                             .ProcessWithMask(() =>
                             {
                                 _win.ShowDialog();

@@ -2,7 +2,6 @@ using evritra.mivenor.service.common.webservices.Entity;
 using evritra.mivenor.service.common.webservices.Services;
 using evritra.mivenor.service.framework.services.Download;
 using evritra.mivenor.service.evrirex.flash.common;
-using evritra.mivenor.service.evrirex.vibeflash.Entity;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
@@ -33,7 +32,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
         {
             get
             {
-                return new Device();
+                return new evritra.mivenor.service.common.webservices.Services.Device();
             }
         }
         public void SyncUpgradeFlashInfo(UpgradeFlashInfoRequest flshInfo)

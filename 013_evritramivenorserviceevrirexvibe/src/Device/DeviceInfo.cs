@@ -131,7 +131,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
                     {
                         try
                         {
-                            item.BeginInvoke(this, new BusinessStatusChangedEventArgs(this, m_status), null, null);
+                            BusinessStatusChangedEventArgs args = new BusinessStatusChangedEventArgs(this, m_status);
+                            System.Threading.Tasks.Task.Run(() => item(this, args));
                         }
                         catch (Exception)
                         {
