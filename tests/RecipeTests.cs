@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using evritra.mivenor.service.framework.services.Device;
 using evritra.mivenor.service.framework.smartdevice;
 using Xunit;
@@ -138,26 +137,6 @@ namespace tests
             {
                 return Messages.FindLast(m => m.Item1 == tag).Item2;
             }
-        }
-
-        private class Prompts : IMessageBox
-        {
-            public readonly List<string> Titles = new List<string>();
-            public readonly List<string> Contents = new List<string>();
-
-            public int MessageBox(string title, string content, ButtonStyle ButtonType, string[] buttonContent, string image, bool collect = false)
-            {
-                Titles.Add(title);
-                Contents.Add(content);
-                return 1;
-            }
-
-            public object Notify(string tag, params object[] data) { throw new NotSupportedException(); }
-            public int MessageBoxEx(string title, string content, string image, out Action action, Func<object, int> func, bool collect = false) { throw new NotSupportedException(); }
-            public int MessageBox(string title, string content, string image, Func<object, bool> action, bool collect = false) { throw new NotSupportedException(); }
-            public void MessageBox(string title, string content) { throw new NotSupportedException(); }
-            public void MessageBox(string title, string content, AutoResetEvent waitevent) { throw new NotSupportedException(); }
-            public string InputBox(string title, string text, bool collect = false) { throw new NotSupportedException(); }
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using evritra.mivenor.service;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace tests
 {

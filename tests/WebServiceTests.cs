@@ -8,7 +8,10 @@ using System.Threading;
 using evritra.mivenor.service.common.webservices;
 using evritra.mivenor.service.common.webservices.Entity;
 using evritra.mivenor.service.framework.services;
+using evritra.mivenor.service.framework.download;
+using evritra.mivenor.service.framework.services.Device;
 using evritra.mivenor.service.framework.services.Download;
+using evritra.mivenor.service.framework.smartdevice;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -105,6 +108,33 @@ namespace tests
 
             request.hwcode = "08";
             Assert.Null(service.VibeFlashConfig(request));
+        }
+
+        [Fact]
+        public void RescueRecipeFlashesTheMatchedFiles()
+        {
+            using (StubPhone phone = new StubPhone("fastboot"))
+            {
+                phone.Write("vars", "sku=XT1900-1\n");
+                JObject resources = (JObject)Call("webservice_resources", new Dictionary<string, string> { { "modelName", "XT1900-1" }, { "roCarrier", "retus" } });
+                DownloadManager manager = new DownloadManager(DownloadService.DefaultFolder);
+                RecipeResources recipeResources = new RecipeResources();
+                foreach (string key in new[] { RecipeResources.Rom, RecipeResources.CountryCode })
+                {
+                    JObject file = (JObject)resources[key == RecipeResources.Rom ? "RomResource" : "CountryCode"];
+                    Assert.Contains(Download(manager, new DownloadInfo { DownloadUrl = (string)file["URI"], MD5 = (string)file["MD5"] })[^1], new[] { DownloadStatus.Finished, DownloadStatus.AlreadyFinished });
+                    recipeResources.AddResource(key, (string)file["URI"]);
+                }
+                recipeResources.AddResource(RecipeResources.TooL, Path.Combine(StubPhone.Root, "stubs", "fastboot"));
+                MessageBoxHelper.Instance.Message = new Prompts { Answer = true };
+                Device.Instance.ID = "EVR0000001";
+
+                Assert.True(new UseCaseRunner().Run(UseCase.EVRIREX_Recovery, Device.Instance, (string)resources["RecipeResource"], recipeResources, false));
+
+                string downloads = DownloadService.DefaultFolder;
+                Assert.Equal("flash system " + Path.Combine(downloads, "x1_system_retus.img") + "\nflash countrycode " + Path.Combine(downloads, "countrycode_US.img") + "\n", phone.Read("flashed"));
+                Assert.Equal("adb\n", phone.Read("mode"));
+            }
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Windows;
 using evritra.mivenor.service.common.webservices;
+using evritra.mivenor.service.framework.download;
 using evritra.mivenor.service.framework.services;
 
 namespace evritra.mivenor.service.framework.hostcontroller
@@ -33,7 +34,9 @@ namespace evritra.mivenor.service.framework.hostcontroller
             Host = new Host(window);
             Host.AddService(nameof(PluginStartupInfo), new PluginStartupInfo { AdbPath = adbPath });
             Host.AddService(nameof(DeviceManager), deviceManager);
-            Host.AddService(nameof(DownloadManager), new DownloadManager(Path.Combine(AppContext.BaseDirectory, "downloads")));
+            DownloadManager downloadManager = new DownloadManager(DownloadService.DefaultFolder);
+            Host.AddService(nameof(DownloadManager), downloadManager);
+            Host.AddService(nameof(IHostOperationService), new HostOperationService(window, downloadManager));
             Host.AddService(nameof(ILanguage), new LanguageService(Path.Combine(AppContext.BaseDirectory, Setting("LanguageDir", "Language")), Setting("Language", "en-US")));
             deviceManager.Start();
 

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace evritra.mivenor.service.framework.smartdevice
 {
@@ -54,13 +56,17 @@ namespace evritra.mivenor.service.framework.smartdevice
         }
 
         /// <summary>
-        /// The flash tool the recipe was given, else fastboot found beside the program or on the
-        /// path.
+        /// The flash tool the recipe was given (fastboot in it when it is a folder), else fastboot
+        /// found beside the program or on the path.
         /// </summary>
         protected string LoadToolPath()
         {
             string tool = Recipe.Info.Resources.GetResource(RecipeResources.TooL);
-            return string.IsNullOrEmpty(tool) ? "fastboot" : tool;
+            if (string.IsNullOrEmpty(tool))
+            {
+                return "fastboot";
+            }
+            return Directory.Exists(tool) ? Path.Combine(tool, OperatingSystem.IsWindows() ? "fastboot.exe" : "fastboot") : tool;
         }
     }
 }

@@ -1,9 +1,14 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
+using evritra.mivenor.service.framework.download;
 
 namespace evritra.mivenor.service.framework.smartdevice
 {
     /// <summary>
     /// The files and values a recipe runs with, by key. The recipe's steps read them as "$key".
+    /// A file given by its download address stands for the downloaded file in the program's
+    /// download folder, or for the folder it was unzipped into.
     /// </summary>
     public class RecipeResources
     {
@@ -20,6 +25,13 @@ namespace evritra.mivenor.service.framework.smartdevice
 
         public void AddResource(string key, string uri)
         {
+            Uri address;
+            if (Uri.TryCreate(uri, UriKind.Absolute, out address) && (address.Scheme == Uri.UriSchemeHttp || address.Scheme == Uri.UriSchemeHttps))
+            {
+                string file = DownloadService.GetFilePath(DownloadService.DefaultFolder, uri);
+                string unzipped = Path.Combine(Path.GetDirectoryName(file), Path.GetFileNameWithoutExtension(file));
+                uri = file.EndsWith(".zip", StringComparison.OrdinalIgnoreCase) && Directory.Exists(unzipped) ? unzipped : file;
+            }
             Resources[key] = uri;
         }
 

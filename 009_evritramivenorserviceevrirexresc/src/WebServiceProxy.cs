@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using evritra.mivenor.service.common.webservices.Services;
 using evritra.mivenor.service.evrirex.rescue.Entity.Contract;
-using evritra.mivenor.service.evrirex.flash.common.Services;
 using System.Threading;
 using evritra.mivenor.service.evrirex.hostproxy;
 using evritra.mivenor.service.common.utilities;

@@ -35,6 +35,14 @@ namespace evritra.mivenor.service.common.log
             }
         }
 
+        public void Clear()
+        {
+            lock (text)
+            {
+                text.Clear();
+            }
+        }
+
         public override string ToString()
         {
             lock (text)

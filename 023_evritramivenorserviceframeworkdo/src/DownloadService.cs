@@ -27,6 +27,11 @@ namespace evritra.mivenor.service.framework.download
             DownloadFolder = downloadFolder;
         }
 
+        /// <summary>
+        /// The program's download folder: "downloads" beside the program.
+        /// </summary>
+        public static readonly string DefaultFolder = Path.Combine(AppContext.BaseDirectory, "downloads");
+
         public string DownloadFolder { get; private set; }
 
         /// <summary>
@@ -35,7 +40,12 @@ namespace evritra.mivenor.service.framework.download
         /// </summary>
         public string GetFilePath(string url)
         {
-            return Path.Combine(DownloadFolder, Uri.UnescapeDataString(Path.GetFileName(new Uri(url).AbsolutePath)));
+            return GetFilePath(DownloadFolder, url);
+        }
+
+        public static string GetFilePath(string downloadFolder, string url)
+        {
+            return Path.Combine(downloadFolder, Uri.UnescapeDataString(Path.GetFileName(new Uri(url).AbsolutePath)));
         }
 
         /// <summary>

@@ -9,7 +9,6 @@ using evritra.mivenor.service.evrirex.flash.common;
 using evritra.mivenor.service.evrirex.hostproxy;
 using evritra.mivenor.service.evrirex.rescue.Business.Message;
 using evritra.mivenor.service.evrirex.rescue.common;
-using evritra.themes.generic.Locking;
 using evritra.themes.generic;
 using evritra.mivenor.service.evrirex.rescue.Unity;
 using System.Collections;
@@ -41,7 +40,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         public void Do(string tag, object content)
         {
             RecipeMessage message = (RecipeMessage)content;
-            if (message.UseCase == UseCase.GetReadFastbootStepViewModelDynamicSteps)
+            if (message.UseCase == UseCase.EVRIREX_Read_Fastboot)
             {
                 if ("data" == tag)
                 {
@@ -100,14 +99,14 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 }
                 else if ("step" == tag)
                 {
-                    if (message.StepName == UseCase.GetReadFastbootStepViewModelDynamicSteps.ToString())
+                    if (message.StepName == UseCase.EVRIREX_Read_Fastboot.ToString())
                     {
                         // The handler unregisters once its use case reports. Run registers it
                         // again for the next read.
                         MessageHandlerHelper.Instance.Remove(this);
                         // After an initialized or cancelled result the model selection is cleared,
                         // so the user has to pick the model again.
-                        if (message.OverallResult == Result.RESULT_INITIALIZED || message.OverallResult == Result.RESULT_CANCEL)
+                        if (message.OverallResult == Result.Unknown || message.OverallResult == Result.Canceled)
                         {
                             Plugin.MainDispathcer.Invoke(new Action(() =>
                             {
@@ -131,7 +130,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             UseCaseRunner runner = new UseCaseRunner();
             //跳转判断对话框不需要逻辑处理使用Plugin默认的消息框
             MessageBoxHelper.Instance.Message = Messagebox.Instance;
-            runner.Run(UseCase.GetReadFastbootStepViewModelDynamicSteps, FlashContext.SingleInstance.DeviceManager.CurrentDevice, recipe, null, true);
+            runner.Run(UseCase.EVRIREX_Read_Fastboot, FlashContext.SingleInstance.DeviceManager.CurrentDevice, recipe, null, true);
         }
 
         /// <summary>

@@ -6,7 +6,6 @@ using evritra.mivenor.service.evrirex.flash.common;
 using evritra.mivenor.service.evrirex.hostproxy;
 using evritra.mivenor.service.evrirex.rescue.Business.Message;
 using evritra.mivenor.service.evrirex.rescue.Entity;
-using evritra.mivenor.service.evrirex.rescue.service;
 using evritra.mivenor.service.evrirex.rescue.common;
 using evritra.mivenor.service.evrirex.rescue.Entity.Contract;
 using evritra.mivenor.service.evrirex.rescue.ServiceProxy;
@@ -171,12 +170,12 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 m_mainViewModel.ClearStepTips();
                 if (this._Resources.CountryCode != null)
                 {
-                    Messagebox.Instance.MessageBox(string.Empty, StaticResourceContent.SingleInstance.RESCUE_LESS_SIZE, ButtonStyle.Single, new string[] { "OK" }, string.Empty);
+                    Messagebox.Instance.MessageBox(string.Empty, StaticResourceContent.SingleInstance.RESCUE_LESS_SIZE, ButtonStyle.One, new string[] { "OK" }, string.Empty);
                 }
 
                 var img = RescueComponentResources.SingleInstance.GetResource("backupDrawingImage") as System.Windows.Media.ImageSource;
                 // A result of 0 abandons the rescue before any status, handler or flag is changed.
-                if (Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESCUE_BACKUP_FILE_TITLE, StaticResourceContent.SingleInstance.RESCUE_BACKUP_FILE_CONTENT, ButtonStyle.TwoButton, new string[] { "Proceed", "Cancel" }, img) == 0)
+                if (Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESCUE_BACKUP_FILE_TITLE, StaticResourceContent.SingleInstance.RESCUE_BACKUP_FILE_CONTENT, ButtonStyle.Two, new string[] { "Proceed", "Cancel" }, img) == 0)
                 {
                     return;
                 }
@@ -217,7 +216,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 Messagebox.Instance.OnNotifyEvent += new OnNotify(OnNotifyEventHandler);
                 // If Run reports false, everything set up above is rolled back so the button
                 // returns to ReadyToApply.
-                if (!runner.Run(UseCase.Rescue, FlashContext.SingleInstance.DeviceManager.CurrentDevice, this._Resources.RecipeResource, resResources, true))
+                if (!runner.Run(UseCase.EVRIREX_Recovery, FlashContext.SingleInstance.DeviceManager.CurrentDevice, this._Resources.RecipeResource, resResources, true))
                 {
                     m_mainViewModel.RescueTipsVisibility = false;
                     SetRescueStatus(RescueStatus.ReadyToApply);
@@ -541,7 +540,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         {
             var message = (RecipeMessage)content;
             LogHelper.LogInstance.Debug("Rescuing notify message: " + JsonHelper.SerializeObject2Json(message));
-            if (message.UseCase == UseCase.Rescue)
+            if (message.UseCase == UseCase.EVRIREX_Recovery)
             {
                 if ("step" == tag||"progress" == tag)
                 {
@@ -552,14 +551,14 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 {
                     // The first step at 100 with a Pass result only marks the run finished.
                     // Success is reported later, by the Rescue step itself.
-                    if (message.Progress == 100 && !_RescueFinished&& message.OverallResult==Result.Pass)
+                    if (message.Progress == 100 && !_RescueFinished&& message.OverallResult==Result.Passed)
                     {
                         _RescueFinished = true;
                         return;
                     }
                     // A Rescue-named step arriving before that mark counts as a failed run, unless
                     // the run was aborted by a model mismatch (_Quit).
-                    if (message.StepName == UseCase.Rescue.ToString() && !_RescueFinished&&!_Quit)
+                    if (message.StepName == UseCase.EVRIREX_Recovery.ToString() && !_RescueFinished&&!_Quit)
                     {
                         FlashContext.SingleInstance.IsExecuteRescueWork = false;
                         MessageHandlerHelper.Instance.Remove(this);
@@ -575,7 +574,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     // country-code setting step.
                     if (message.Progress == 100 && _RescueFinished)
                     {
-                        if (message.StepName != UseCase.Rescue.ToString())
+                        if (message.StepName != UseCase.EVRIREX_Recovery.ToString())
                         {
                             _ExistsCountryCodeSetting++;
                             return;
@@ -584,25 +583,25 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     // Example: a Pass step at 100, then one other step at 100, then Rescue at 100.
                     // The counter is 1, so the country-code result is shown instead of the plain
                     // success message.
-                    if (message.StepName == UseCase.Rescue.ToString() && message.Progress == 100 && _RescueFinished)
+                    if (message.StepName == UseCase.EVRIREX_Recovery.ToString() && message.Progress == 100 && _RescueFinished)
                     {
                         FlashContext.SingleInstance.IsExecuteRescueWork = false;
                         var successFlag = true;
                         if (_ExistsCountryCodeSetting > 0)
                         {
-                            if (message.OverallResult == Result.Pass)
+                            if (message.OverallResult == Result.Passed)
                             {
-                                Messagebox.Instance.MessageBox("", StaticResourceContent.SingleInstance.COUNTRYCODE_SETTING_SUCCESS_TITLE, ButtonStyle.Single, new string[] { "OK" }, string.Empty);
+                                Messagebox.Instance.MessageBox("", StaticResourceContent.SingleInstance.COUNTRYCODE_SETTING_SUCCESS_TITLE, ButtonStyle.One, new string[] { "OK" }, string.Empty);
                             }
                             else
                             {
                                 successFlag = false;
-                                Messagebox.Instance.MessageBox("", StaticResourceContent.SingleInstance.COUNTRYCODE_SETTING_FAILED_TITLE, ButtonStyle.Single, new string[] { "OK" }, string.Empty);
+                                Messagebox.Instance.MessageBox("", StaticResourceContent.SingleInstance.COUNTRYCODE_SETTING_FAILED_TITLE, ButtonStyle.One, new string[] { "OK" }, string.Empty);
                             }
                         }
                         else
                         {
-                            Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESCUE_SUCCESS_TITLE, message.Message?.ToString(), ButtonStyle.Single, new string[] { "OK" }, string.Empty);
+                            Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESCUE_SUCCESS_TITLE, message.Message?.ToString(), ButtonStyle.One, new string[] { "OK" }, string.Empty);
                         }
                         // The button still moves to Success when the country-code setting failed.
                         // Only the reported result carries that failure.
@@ -628,7 +627,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     var successPromptText = message.Message.ToString();
                     HostProxy.SingleInstance.CurrentDispatcher.Invoke(new Action(() =>
                     {
-                        Messagebox.Instance.MessageBox("Information", successPromptText, ButtonStyle.Single, new string[] { "OK" }, (ImageSource)null);
+                        Messagebox.Instance.MessageBox("Information", successPromptText, ButtonStyle.One, new string[] { "OK" }, (ImageSource)null);
                     }));
                 }
             }

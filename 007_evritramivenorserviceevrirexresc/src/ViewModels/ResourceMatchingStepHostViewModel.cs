@@ -259,7 +259,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
         private void FastbootReadStepViewModel_ConditionUnmatched(object sender, EventArgs e)
         {
-            var key = Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_CONDITION_UNMATCHED, string.Empty, ButtonStyle.BtnSingle, new string[] { "OK" }, string.Empty, false);
+            var key = Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_CONDITION_UNMATCHED, string.Empty, ButtonStyle.One, new string[] { "OK" }, string.Empty, false);
             if (key == 1)
             {
                 Plugin.MainDispathcer.Invoke((Action)(() =>
@@ -344,7 +344,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
         private void GetResourceConfigFailedTips()
         {
-            Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_CONDITION_UNMATCHED, string.Empty, ButtonStyle.BtnSingle, new string[] { "OK" }, string.Empty, false);
+            Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_CONDITION_UNMATCHED, string.Empty, ButtonStyle.One, new string[] { "OK" }, string.Empty, false);
             m_mainViewModel.ResetToNoStart();
         }
         #endregion
