@@ -82,6 +82,7 @@ namespace tests
                 Assert.Equal(DeviceStatus.WM_DEVICE_OFFLINE, changes[1].CurrentStatus);
                 Assert.Null(manager.CurrentDevice.AndroidDevice);
                 Assert.Empty(manager.DeviceConnectionManager.ConntectedDevices);
+                Assert.Null(manager.GetConnectDevcieInfo());
             }
         }
     }

@@ -31,9 +31,13 @@ namespace evritra.mivenor.service.framework.services
 
         public DeviceConnectionManager DeviceConnectionManager { get; private set; }
 
+        /// <summary>
+        /// The phone online now; null when none is.
+        /// </summary>
         public DeviceInfoModel GetConnectDevcieInfo()
         {
-            return new DeviceInfoModel { Status = Device.Device.Instance.CurrentStatus };
+            DeviceStatus status = Device.Device.Instance.CurrentStatus;
+            return status == DeviceStatus.WM_DEVICE_ONLINE ? new DeviceInfoModel { Status = status } : null;
         }
 
         /// <summary>

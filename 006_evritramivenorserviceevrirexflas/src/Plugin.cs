@@ -1,6 +1,7 @@
 using GoogleAnalytics;
 using GoogleAnalytics.WPF.Managed;
 using evritra.mivenor.service.framework.services;
+using evritra.mivenor.service.framework.socket;
 using evritra.mivenor.service.evrirex.flash.common;
 using evritra.mivenor.service.evrirex.flash.Controls;
 using evritra.mivenor.service.evrirex.flash.ViewModels;
@@ -10,6 +11,7 @@ using evritra.themes.generic.AttachedProperty;
 using evritra.themes.generic.Controls;
 using evritra.themes.generic.ViewModels;
 using System;
+using System.ComponentModel.Composition;
 using System.Dynamic;
 using System.IO;
 using System.Windows;
@@ -21,6 +23,8 @@ namespace evritra.mivenor.service.evrirex.flash
     /// <summary>
     /// Flash模块入口
     /// </summary>
+    [Export(typeof(IPlugin))]
+    [ExportMetadata("PluginId", "evrirex-plugin-Flash")]
     public class Plugin : PluginBase
     {
         public static readonly String FlashScreenName = "evrirex-plugin-Flash";
@@ -36,6 +40,7 @@ namespace evritra.mivenor.service.evrirex.flash
         /// Builds the static Tracker, so it must run before any view model that reports through
         /// Plugin.Tracker.
         /// </summary>
+        [ImportingConstructor]
         public Plugin(IHost host)
         {
             _host = host;

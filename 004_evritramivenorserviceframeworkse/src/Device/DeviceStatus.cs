@@ -5,8 +5,6 @@ namespace evritra.mivenor.service.framework.services.Device
     /// </summary>
     public enum DeviceStatus
     {
-        Online,
-        OTA,
         DEVICE_ONLINE,
         DEVICE_OFFLINE,
         TRY_CONNECT_PHONE,

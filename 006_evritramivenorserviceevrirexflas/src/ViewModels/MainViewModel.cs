@@ -5,23 +5,16 @@ using System.Windows.Controls;
 using evritra.mivenor.service.framework.services.Device;
 using evritra.mivenor.service.evrirex.flash.common;
 using evritra.themes.generic.ViewModels;
-using evritra.mivenor.service.evrirex.flash.Models;
 using evritra.mivenor.service.common.log;
-using evritra.mivenor.service.framework.services.deviceconnectservice;
 using evritra.themes.generic;
 using evritra.mivenor.service.evrirex.flash.Controls;
-using evritra.themes.generic.DataModels;
-using evritra.mivenor.service.evrirex.flash.Views;
-using evritra.themes.generic.Lang;
-using evritra.mivenor.service.framework.services.Proxy;
-using evritra.themes.generic.Contracts;
 using evritra.mivenor.service.evrirex.rescue.ViewModels;
 using evritra.mivenor.service.evrirex.rescue;
 using evritra.mivenor.service.evrirex.hostproxy;
 
 namespace evritra.mivenor.service.evrirex.flash.ViewModels
 {
-    public class MainViewModel : RescueViewModelBase
+    public partial class MainViewModel : RescueViewModelBase
     {
         #region ###Property
         private object _currentContent;
@@ -47,6 +40,24 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
 
         }
 
+        public MainViewModel(DeviceInfoModel deviceInfo)
+        {
+            FlashContext.SingleInstance.FrameCallback =
+                new Action<string, object>(FrameCallbackHandler);
+            // CurrentContent is always null here, so a connected device (non-null deviceInfo)
+            // opens the update view directly, and otherwise the fork screen is shown.
+            if (null == CurrentContent && null != deviceInfo)
+            {
+                ShowVibeFlash(deviceInfo);
+            }
+            else
+            {
+                ShowDefaultView();
+            }
+            FlashContext.SingleInstance.DeviceManager.DeviceStatusChanged +=
+                DeviceManager_DeviceStatusChanged;
+        }
+
         private void HandleDeviceConnection()
         {
             var device = FlashContext.SingleInstance.DeviceManager.GetConnectDevcieInfo();
@@ -67,7 +78,7 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
 
         void DeviceManager_DeviceStatusChanged(object sender, DeviceEventHandlerArgs e)
         {
-            if (e.CurrentStatus == DeviceStatus.Online)
+            if (e.CurrentStatus == DeviceStatus.WM_DEVICE_ONLINE)
             {
                 // A device coming online switches views only from the chooser, never away from the
                 // rescue or over-the-air view.

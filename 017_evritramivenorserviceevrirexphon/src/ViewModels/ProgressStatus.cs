@@ -4,7 +4,6 @@ using System.Windows;
 using System.Resources;
 using evritra.mivenor.service.evrirex.phoneManager.Business;
 using evritra.mivenor.service.evrirex.phoneManager.Business.BackupRestore;
-using evritra.mivenor.service.evrirex.phoneManager.Business.BackupRestore.Memento;
 using evritra.mivenor.service.evrirex.hostproxy;
 using evritra.mivenor.service.evrirex.phoneManager.Common;
 
