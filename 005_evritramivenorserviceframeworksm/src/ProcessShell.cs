@@ -1,5 +1,4 @@
-using System;
-using System.Diagnostics;
+using evritra.mivenor.service.common.utilities;
 
 namespace evritra.mivenor.service.framework.smartdevice
 {
@@ -24,28 +23,10 @@ namespace evritra.mivenor.service.framework.smartdevice
         public string Shell(string id, string arguments, int timeout, string exe)
         {
             string line = string.IsNullOrEmpty(id) ? arguments : string.Format("-s {0} {1}", id, arguments);
-            ProcessStartInfo info = new ProcessStartInfo(exe, line)
-            {
-                UseShellExecute = false,
-                CreateNoWindow = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
             try
             {
-                using (Process process = Process.Start(info))
-                {
-                    var output = process.StandardOutput.ReadToEndAsync();
-                    var error = process.StandardError.ReadToEndAsync();
-                    if (!process.WaitForExit(timeout))
-                    {
-                        process.Kill(true);
-                        process.WaitForExit();
-                        return output.Result + error.Result + "timeout";
-                    }
-                    process.WaitForExit();
-                    return output.Result + error.Result;
-                }
+                int exitCode;
+                return ProcessHelper.Run(exe, line, timeout, out exitCode);
             }
             catch (System.ComponentModel.Win32Exception ex)
             {

@@ -1,5 +1,4 @@
-using System;
-using System.Diagnostics;
+using evritra.mivenor.service.common.utilities;
 using evritra.mivenor.service.framework.devicelistener.AdbAdptor;
 
 namespace evritra.mivenor.service
@@ -70,39 +69,13 @@ namespace evritra.mivenor.service
 
         private static string Run(AdbCommand command, out int exitCode)
         {
-            exitCode = -1;
-            ProcessStartInfo info = new ProcessStartInfo(RunPath, command.Command)
-            {
-                UseShellExecute = false,
-                CreateNoWindow = true,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true
-            };
             try
             {
-                using (Process process = Process.Start(info))
-                {
-                    var outputRead = process.StandardOutput.ReadToEndAsync();
-                    var errorRead = process.StandardError.ReadToEndAsync();
-                    if (!process.WaitForExit(command.Timeout))
-                    {
-                        try
-                        {
-                            process.Kill(true);
-                        }
-                        catch (InvalidOperationException)
-                        {
-                        }
-                        process.WaitForExit();
-                        return outputRead.Result + errorRead.Result + "timeout";
-                    }
-                    process.WaitForExit();
-                    exitCode = process.ExitCode;
-                    return outputRead.Result + errorRead.Result;
-                }
+                return ProcessHelper.Run(RunPath, command.Command, command.Timeout, out exitCode);
             }
             catch (System.ComponentModel.Win32Exception)
             {
+                exitCode = -1;
                 return string.Empty;
             }
         }
