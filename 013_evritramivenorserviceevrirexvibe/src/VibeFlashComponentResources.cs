@@ -1,22 +1,19 @@
-using System;
-using System.Windows;
+using evritra.themes.generic.ResManager;
 
 namespace evritra.mivenor.service.evrirex.vibeflash
 {
     /// <summary>
     /// The Update plug-in's resources: its popup templates and images.
     /// </summary>
-    public class VibeFlashComponentResources
+    public class VibeFlashComponentResources : ComponentResources
     {
         private static VibeFlashComponentResources _singleInstance;
 
-        private VibeFlashComponentResources()
+        private VibeFlashComponentResources() : base("/evritra.mivenor.service.evrirex.flash;component/vibeflash/Themes/VibeFlash.xaml")
         {
-            ResourceDictionary = new ResourceDictionary();
-            ResourceDictionary.Source = new Uri("/evritra.mivenor.service.evrirex.flash;component/vibeflash/Themes/VibeFlash.xaml", UriKind.Relative);
         }
 
-        public static VibeFlashComponentResources SingleInstance
+        public static new VibeFlashComponentResources SingleInstance
         {
             get
             {
@@ -26,17 +23,6 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 }
                 return _singleInstance;
             }
-        }
-
-        public ResourceDictionary ResourceDictionary { get; private set; }
-
-        public Object GetResource(Object key)
-        {
-            if (ResourceDictionary.Contains(key))
-            {
-                return ResourceDictionary[key];
-            }
-            return null;
         }
     }
 }

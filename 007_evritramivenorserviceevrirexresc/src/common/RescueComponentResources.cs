@@ -1,22 +1,19 @@
-using System;
-using System.Windows;
+using evritra.themes.generic.ResManager;
 
 namespace evritra.mivenor.service.evrirex.rescue.common
 {
     /// <summary>
     /// The Rescue plug-in's resources: its images.
     /// </summary>
-    public class RescueComponentResources
+    public class RescueComponentResources : ComponentResources
     {
         private static RescueComponentResources _singleInstance;
 
-        private RescueComponentResources()
+        private RescueComponentResources() : base("/evritra.mivenor.service.evrirex.flash;component/rescue/Themes/Rescue.xaml")
         {
-            ResourceDictionary = new ResourceDictionary();
-            ResourceDictionary.Source = new Uri("/evritra.mivenor.service.evrirex.flash;component/rescue/Themes/Rescue.xaml", UriKind.Relative);
         }
 
-        public static RescueComponentResources SingleInstance
+        public static new RescueComponentResources SingleInstance
         {
             get
             {
@@ -26,17 +23,6 @@ namespace evritra.mivenor.service.evrirex.rescue.common
                 }
                 return _singleInstance;
             }
-        }
-
-        public ResourceDictionary ResourceDictionary { get; private set; }
-
-        public Object GetResource(Object key)
-        {
-            if (ResourceDictionary.Contains(key))
-            {
-                return ResourceDictionary[key];
-            }
-            return null;
         }
     }
 }

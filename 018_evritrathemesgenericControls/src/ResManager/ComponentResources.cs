@@ -4,16 +4,21 @@ using System.Windows;
 namespace evritra.themes.generic.ResManager
 {
     /// <summary>
-    /// The theme's resources: the popup templates and images.
+    /// The theme's resources: the popup templates and images. The plug-ins' resources are the
+    /// same, each over its own dictionary.
     /// </summary>
     public class ComponentResources
     {
         private static ComponentResources _singleInstance;
 
-        private ComponentResources()
+        private ComponentResources() : this("/evritra.mivenor.service.evrirex.flash;component/ThemesGeneric/ComponentResources.xaml")
+        {
+        }
+
+        protected ComponentResources(string source)
         {
             ResourceDictionary = new ResourceDictionary();
-            ResourceDictionary.Source = new Uri("/evritra.mivenor.service.evrirex.flash;component/ThemesGeneric/ComponentResources.xaml", UriKind.Relative);
+            ResourceDictionary.Source = new Uri(source, UriKind.Relative);
         }
 
         public static ComponentResources SingleInstance
