@@ -1,34 +1,14 @@
 using System;
-using System.Windows.Input;
 
 namespace evritra.themes.generic.Command
 {
     /// <summary>
     /// A command that runs an action without a parameter.
     /// </summary>
-    public class RelayCommand : ICommand
+    public class RelayCommand : ReplayCommand
     {
-        private readonly Action execute;
-
-        public RelayCommand(Action execute)
+        public RelayCommand(Action execute) : base(parameter => execute())
         {
-            this.execute = execute;
-        }
-
-        public event EventHandler CanExecuteChanged
-        {
-            add { CommandManager.RequerySuggested += value; }
-            remove { CommandManager.RequerySuggested -= value; }
-        }
-
-        public bool CanExecute(object parameter)
-        {
-            return true;
-        }
-
-        public void Execute(object parameter)
-        {
-            execute();
         }
     }
 }
