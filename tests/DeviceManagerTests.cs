@@ -85,5 +85,32 @@ namespace tests
                 Assert.Null(manager.GetConnectDevcieInfo());
             }
         }
+
+        [Fact]
+        public void APhoneThatLeavesTakesItsIdUnlessARecipeHoldsIt()
+        {
+            using (new StubPhone())
+            {
+                DeviceManager manager = new DeviceManager();
+                DeviceDataEx data = new DeviceDataEx(new SharpAdbClient.DeviceData { Serial = "EVR0000001" });
+                try
+                {
+                    foreach (bool locked in new[] { false, true })
+                    {
+                        manager.CurrentDevice.IsLockedForBusiness = locked;
+                        data.State = DeviceStateEx.Online;
+                        manager.OnAdbDeviceStatusChanged(null, new DeviceArgs(ConnectionSourceFlag.ADB_Client, data));
+                        data.State = DeviceStateEx.Offline;
+                        manager.OnAdbDeviceStatusChanged(null, new DeviceArgs(ConnectionSourceFlag.ADB_Client, data));
+                        Assert.Equal(locked ? "EVR0000001" : null, manager.CurrentDevice.ID);
+                    }
+                }
+                finally
+                {
+                    manager.CurrentDevice.IsLockedForBusiness = false;
+                    manager.CurrentDevice.ID = null;
+                }
+            }
+        }
     }
 }

@@ -67,7 +67,8 @@ namespace evritra.mivenor.service.framework.services
         /// <summary>
         /// A phone online on adb becomes the current device, read by an adb snapshot, with status
         /// WM_DEVICE_ONLINE; a phone that left, or that adb may not use, is WM_DEVICE_OFFLINE. Only
-        /// a change of status is told.
+        /// a change of status is told. A phone that left takes its ID with it unless a recipe holds
+        /// it, so the scan tells the next phone as it told the first.
         /// </summary>
         internal void OnAdbDeviceStatusChanged(object sender, object e)
         {
@@ -95,6 +96,10 @@ namespace evritra.mivenor.service.framework.services
                 {
                     device.AndroidDevice = null;
                     device.CurrentStatus = DeviceStatus.WM_DEVICE_OFFLINE;
+                    if (data.State == DeviceStateEx.Offline && !device.IsLockedForBusiness)
+                    {
+                        device.ID = null;
+                    }
                 }
                 if (device.CurrentStatus == previous)
                 {
