@@ -98,7 +98,7 @@ namespace tests
         public void UpdateConfigFitsOnlyItsPhone()
         {
             evritra.mivenor.service.common.webservices.Services.Device service = new evritra.mivenor.service.common.webservices.Services.Device();
-            DeviceRequest request = new DeviceRequest { brand = "evritra", modelName = "XT1900-1", hwcode = "07", carrier = "GSM" };
+            DeviceRequest request = new DeviceRequest { brand = "evritra", modelName = "EVR X1", hwcode = "07", carrier = "GSM" };
 
             DeviceInfo config = service.VibeFlashConfig(request);
             Assert.Equal("/sdcard", config.PushPath);

@@ -10,7 +10,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash
     /// Runs an update: it checks whether the files are downloaded, downloads them when they are
     /// not, then runs the flash job (install the app, start it, push the ROM, start the update).
     /// Every message of the jobs goes on to the handlers; ApplcationClass.Flashing is true from
-    /// Run until the update fails, succeeds or is disposed.
+    /// Run until the update fails or the runner is disposed: after a success the phone restarts
+    /// into recovery and leaves adb while the result is still shown.
     /// </summary>
     public class FlashWorkflowRunner : IMessageHandler, IDisposable
     {
@@ -104,7 +105,6 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     }
                     break;
                 case "FlashFailed":
-                case "FlashSuccess":
                     ApplcationClass.Flashing = false;
                     break;
             }

@@ -1,4 +1,3 @@
-using System.IO;
 using evritra.mivenor.service.common.log;
 using evritra.mivenor.service.common.utilities;
 using evritra.mivenor.service.evrirex.vibeflash.Business;
@@ -7,7 +6,8 @@ using evritra.mivenor.service.evrirex.vibeflash.common;
 namespace evritra.mivenor.service.evrirex.vibeflash
 {
     /// <summary>
-    /// Pushes the downloaded ROM into the update config's push folder on the phone.
+    /// Pushes the downloaded ROM into the update config's push folder on the phone, as the
+    /// update.zip that the update app installs.
     /// </summary>
     public class PushRom : StepBase
     {
@@ -21,7 +21,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 this.OutPut("FlashFailed", new FlashFailMessage { FailedType = FailedType.TransferFailed });
                 return ExecutionResult.Fail;
             }
-            string target = config.DeviceInfo.PushRomPath.TrimEnd('/') + "/" + Path.GetFileName(filePath);
+            string target = config.DeviceInfo.PushRomPath.TrimEnd('/') + "/update.zip";
             this.OutPut("ProcessTips", "Transferring the update to the phone");
             int exitCode = AdbCmdRunner.ExecuteAdbCommandReturnExitCode(AdbCmdRunner.FormAdbCommand("push", "\"" + filePath + "\"", "\"" + target + "\""));
             if (this.IsCancel || this.IsDisposed)

@@ -5,6 +5,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.ControlsController
 {
     /// <summary>
     /// The Update plug-in's views by id; setting DisplayView shows that view and hides the others.
+    /// An id it does not hold, such as none, leaves the views as they are.
     /// </summary>
     public class ManagerUIClass
     {
@@ -23,6 +24,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash.ControlsController
             get { return displayView; }
             set
             {
+                if (value == null || !ViewsSource.ContainsKey(value))
+                {
+                    return;
+                }
                 displayView = value;
                 foreach (KeyValuePair<string, IViewBase> view in ViewsSource)
                 {
