@@ -256,10 +256,10 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         protected override void PrevStepMatchedHandler(object sender, ConditionMatchedEventArgs e)
         {
             base.PrevStepMatchedHandler(sender, e);
-            this.Show();
-            // LoadDatas has to run before the background check and SetDeviceIcon, because both
-            // read Resources.
+            // LoadDatas has to run before Show, the background check and SetDeviceIcon, because
+            // they read Resources.
             this.LoadDatas(e.Content);
+            this.Show();
             // Checks off the UI thread whether every file is already on disk. If so, the button is
             // skipped and the step advances straight away.
             Task.Factory.StartNew(() =>

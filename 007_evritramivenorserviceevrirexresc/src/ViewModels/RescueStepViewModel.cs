@@ -155,7 +155,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         }
 
         /// <summary>
-        /// The step that follows: it hears this step's condition met.
+        /// The step that follows: it hears this step's condition met, and no longer met.
         /// </summary>
         public RescueStepViewModel NextStep
         {
@@ -165,11 +165,13 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 if (_nextStep != null)
                 {
                     ConditionMatched -= _nextStep.PrevStepMatchedHandler;
+                    ConditionUnmatched -= _nextStep.PrevStepUnmatchedHandler;
                 }
                 _nextStep = value;
                 if (_nextStep != null)
                 {
                     ConditionMatched += _nextStep.PrevStepMatchedHandler;
+                    ConditionUnmatched += _nextStep.PrevStepUnmatchedHandler;
                 }
             }
         }
@@ -221,6 +223,15 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
         protected virtual void PrevStepMatchedHandler(object sender, ConditionMatchedEventArgs e)
         {
+        }
+
+        /// <summary>
+        /// The step before no longer matches, so neither does this one: the unmatch goes on down
+        /// the chain.
+        /// </summary>
+        private void PrevStepUnmatchedHandler(object sender, EventArgs e)
+        {
+            OnConditionUnMatched(this, e);
         }
 
         protected virtual void OnConditionMatched(object sender, ConditionMatchedEventArgs e)
