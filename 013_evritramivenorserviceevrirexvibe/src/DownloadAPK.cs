@@ -80,20 +80,25 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             // missed.
             VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged += DownloadManager_DownloadStatusChanged;
             Thread.Sleep(1000);
-            foreach (FlashAPKInfo apkInfo in apkInfos)
+            // Status events wait on the lock until every item is queued, so the finish check
+            // counts them all.
+            lock (this)
             {
-                // Checked before each item, so a cancel stops further items from being queued.
-                if (IsCancel)
+                foreach (FlashAPKInfo apkInfo in apkInfos)
                 {
-                    CanCancel = true;
-                    OutPut("FlashFailed", new FlashFailMessage() { FailedType = FailedType.APKDownloadFailed });
-                    return ExecutionResult.Fail;
+                    // Checked before each item, so a cancel stops further items from being queued.
+                    if (IsCancel)
+                    {
+                        CanCancel = true;
+                        OutPut("FlashFailed", new FlashFailMessage() { FailedType = FailedType.APKDownloadFailed });
+                        return ExecutionResult.Fail;
+                    }
+                    DownloadInfo downloadItem = CreateDownlaodAPKInfoInstance(apkInfo);
+                    // A null value marks a queued item with no reported status yet; it counts as
+                    // unfinished.
+                    taskMapping[downloadItem] = null;
+                    VibleFlashContext.SingleInstance.DownloadManager.DownloadService.AddAuto(downloadItem);
                 }
-                DownloadInfo downloadItem = CreateDownlaodAPKInfoInstance(apkInfo);
-                // A null value marks a queued item with no reported status yet; it counts as
-                // unfinished.
-                taskMapping[downloadItem] = null;
-                VibleFlashContext.SingleInstance.DownloadManager.DownloadService.AddAuto(downloadItem);
             }
             return ExecutionResult.Success;
         }
@@ -148,11 +153,14 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             }
             // Keys are copied first because setting a value changes the dictionary while its keys
             // are being enumerated. Every entry with the same URL takes the event.
-            foreach (var item in taskMapping.Keys.ToList())
+            lock (this)
             {
-                if (item.FileUrl.Equals(e.FileUrl))
+                foreach (var item in taskMapping.Keys.ToList())
                 {
-                    taskMapping[item] = e;
+                    if (item.FileUrl.Equals(e.FileUrl))
+                    {
+                        taskMapping[item] = e;
+                    }
                 }
             }
 

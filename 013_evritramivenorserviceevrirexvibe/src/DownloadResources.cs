@@ -151,11 +151,16 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         }
         public override void Dispose()
         {
+            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             base.Dispose();
         }
         public override void Cancel()
         {
             base.Cancel();
+            foreach (var kvItem in this.taskMapping)
+            {
+                VibleFlashContext.SingleInstance.DownloadManager.DownloadService.Stop(kvItem.Key);
+            }
             this.CanCancel = true;
             OutPut("FlashFailed", new FlashFailMessage() { FailedType = FailedType.APKDownloadFailed });
             OutPut("DisplayCurrentView", new DisplayViewParams() { ViewID = "553E87B6-A496-45D7-B878-170918C9565A", Params = Business.TypeEnum.ConnectStatus.WaitForConnect });
@@ -201,10 +206,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         {
             lock (m_donwloadControllersLock)
             {
-                // Ignores events after disposal, events for URLs this step did not queue, and
-                // events that arrive while no device is connected or the connected model differs
-                // from Args.
-                if (this.IsDisposed || !taskMapping.ContainsKey(e.FileUrl) ||
+                // Ignores events after disposal or a cancel, events for URLs this step did not
+                // queue, and events that arrive while no device is connected or the connected
+                // model differs from Args.
+                if (this.IsDisposed || this.IsCancel || !taskMapping.ContainsKey(e.FileUrl) ||
                     ApplcationClass.Instance.FlashOperateCommand.CurrentDevice == null ||
                     ApplcationClass.Instance.FlashOperateCommand.CurrentDevice.Device == null ||
                     Args != ApplcationClass.Instance.FlashOperateCommand.CurrentDevice.Device.ModelName)
@@ -265,8 +270,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 || m.Value.DownlaodResult.Status == DownloadStatus.Finished || m.Value.DownlaodResult.Status == DownloadStatus.AlreadyFinished))
             ).Count();
             int totalCount = this.taskMapping.Count;
-            if (successTaskCount == totalCount)//StartToFlash
+            if (successTaskCount == totalCount && !haveHandleDownloadFinished)//StartToFlash
             {
+                haveHandleDownloadFinished = true;
                 LogHelper.LogInstance.Debug<DownloadResources>(string.Format("Hand download success status:[SuccessCount:{0}][TotalCount:{1}]", successTaskCount,totalCount));
                 this.CanCancel = true;
                 WorkFlow.Run();

@@ -109,6 +109,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         public override void Cancel()
         {
             base.Cancel();
+            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             this.CanCancel = true;
             this.OutPut("FlashFailed", new FlashFailMessage { FailedType = FailedType.ROMDownloadFailed });
             OutPut("DisplayCurrentView", new DisplayViewParams { ViewID = "553E87B6-A496-45D7-B878-170918C9565A", Params = ConnectStatus.WaitForConnect });
@@ -142,7 +143,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             {
                 if (!HaveRunNextStep)
                 {
-                    HaveRunNextStep = false;
+                    HaveRunNextStep = true;
+                    VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
                     WorkFlow.Run();
                 }
             }
@@ -150,6 +152,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
         private void HandleDownloadFailedStatus()
         {
+            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             this.OutPut("DisplayCurrentView", new DisplayViewParams { Params = null });
         }
     }

@@ -48,7 +48,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Adb
                         break;
                     if (nowLine.Contains("Current Battery Service state"))
                     {
-                        str = nowLine + srread.ReadToEnd();
+                        str = nowLine + Environment.NewLine + srread.ReadToEnd();
                         break;
                     }
                 }

@@ -31,6 +31,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             okCancelViewModel.CancelButtonBackground = new SolidColorBrush(Color.FromRgb(229, 229, 229));
             okCancelViewModel.CancelButtonForeground = new SolidColorBrush(Color.FromRgb(143, 143, 143));
             okCancelViewModel.CancelButtonTextFontSize = (double)25;
+            this.ViewModel = okCancelViewModel;
 
             return this;
         }

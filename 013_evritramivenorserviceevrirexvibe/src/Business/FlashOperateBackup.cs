@@ -334,7 +334,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 						int num2 = -1;
 						int num4 = 0;
 						Thread.Sleep(1000);
-						while (true)
+						while (firmware_update_handle.active)
 						{
 							num3 = get_ota_update_progress();
 							num4 = get_ota_update_result();

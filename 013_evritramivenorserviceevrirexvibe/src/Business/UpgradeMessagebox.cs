@@ -68,10 +68,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             }));
 
             CancellationTokenSource _source = new CancellationTokenSource();
-            var _asyncRet = func.BeginInvoke(_source.Token, ar =>
-                   {
-                       res = func.EndInvoke(ar);
-                   }, null);
+            var _asyncRet = Task.Factory.StartNew(func, _source.Token);
 
             while (!_asyncRet.IsCompleted)
             {
@@ -82,6 +79,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                 }
                 Thread.Sleep(500);
             }
+            res = _asyncRet.Result;
             return res;
         }
         public void MessageBox(string title, string content, AutoResetEvent waitevent)

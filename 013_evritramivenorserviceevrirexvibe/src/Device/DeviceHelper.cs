@@ -141,7 +141,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
             {
                 return false;
             }
-            if (!IsInternalPath)
+            if (IsInternalPath)
             {
                 if (freeintstorage > device.CurrentRom.downloadFileSize)
                 {
@@ -166,11 +166,11 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
         }
         /// <summary>
         /// Follows a chain of symbolic links until one no longer resolves, and returns the last
-        /// target found.
+        /// target found, or the path itself when it is no link.
         /// </summary>
         private string get_link_path(string path)
         {
-            string path1 = read_link_path(path);
+            string path1 = path;
             string path2 = read_link_path(path1);
             while (path2.Length > 0)
             {
