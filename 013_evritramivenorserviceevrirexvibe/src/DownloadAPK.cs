@@ -108,6 +108,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         /// </summary>
         public override void Dispose()
         {
+            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             base.Dispose();
         }
 
@@ -119,6 +120,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             // After a cancel the flash is reported as failed and the screen switches to the
             // wait-for-connect view.
             base.Cancel();
+            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             CanCancel = true;
             OutPut("FlashFailed", new FlashFailMessage() { FailedType = FailedType.APKDownloadFailed });
             OutPut("DisplayCurrentView", new DisplayViewParams()
@@ -223,6 +225,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
                     Debug.WriteLine("haveHandleDownloadFinished:" + haveHandleDownloadFinished.ToString());
                     haveHandleDownloadFinished = true;
+                    VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
                     // No value is null here, because every entry was counted as finished. Example:
                     // with 3 entries, 2 Success and 1 Error give "ManaySuccess", and 0 Success
                     // gives "AllFail"; both report FlashFailed.

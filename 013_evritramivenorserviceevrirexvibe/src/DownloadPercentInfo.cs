@@ -7,9 +7,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
         public override string ToString()
         {
-            // Indexes 2 and 3 are fixed text, giving "Uninstall:<percent>,Uninstalling
-            // app...:<speed>".
-            return string.Format("{2}:{0},{3}:{1}", DownloadPrecent, DownloadSpeed, "Uninstall", "Uninstalling app...");
+            // Indexes 2 and 3 are fixed text, giving "Download percent:<percent>,Download
+            // speed:<speed>".
+            return string.Format("{2}:{0},{3}:{1}", DownloadPrecent, DownloadSpeed, "Download percent", "Download speed");
         }
     }
 }

@@ -108,7 +108,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                         m_status = FlashWorkflowStatus.None;
                         return;
                     case ExecutionResult.Success:
-                        m_status = FlashWorkflowStatus.FinishedSuccess;
+                        m_status = FlashWorkflowStatus.Running;
                         break;
                     case ExecutionResult.Fail:
                         m_status = FlashWorkflowStatus.FinishedError;
@@ -191,7 +191,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         public void Dispose()
         {
             this.m_isDisposed = true;
-            this.m_messageHandleObservers.Clear();
+            this.m_messageHandleObservers?.Clear();
             if (Steps != null)
             {
                 foreach (IStep step in Steps)

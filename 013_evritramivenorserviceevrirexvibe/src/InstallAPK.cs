@@ -33,7 +33,6 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             {
                 if (this.IsCancel)
                 {
-                    this.OutPut("FlashFailed", new FlashFailMessage { FailedType = FailedType.InstallAPKFailed });
                     return ExecutionResult.Fail;
                 }
 
@@ -50,10 +49,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 // minute.
                 var result = AdbCmdRunner.ExecuteAdbCommand(new AdbCommand($"install -r \"{filePath}\"").WithTimeout(1000 * 60), true);
                 result = result.ToLower().Trim();
-                // Checks cancel again because the install may have run for up to a minute.
+                // Checks cancel again because the install may have run for up to a minute. Cancel has
+                // already reported the failure.
                 if (this.IsCancel)
                 {
-                    this.OutPut("FlashFailed", new FlashFailMessage { FailedType = FailedType.InstallAPKFailed });
                     return ExecutionResult.Fail;
                 }
                 if (this.IsDisposed)

@@ -147,13 +147,14 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Adb
         {
             try
             {
-                // The socket is disconnected only when connected; the forward is removed either
-                // way. Errors, including a socket never created by Initialize, are logged rather
-                // than thrown.
+                // The socket is disconnected only when connected, then closed; the forward is
+                // removed either way. Errors, including a socket never created by Initialize, are
+                // logged rather than thrown.
                 if (m_ClientSocket.Connected)
                 {
                     m_ClientSocket.Disconnect(false);
                 }
+                m_ClientSocket.Close();
                 adbDevice.StopDeviceInfoReaderService(port);
             }
             catch(Exception ex)

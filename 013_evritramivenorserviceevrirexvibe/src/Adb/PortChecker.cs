@@ -33,7 +33,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Adb
             {
                 return false;
             }
-            var process = new System.Diagnostics.Process
+            using var process = new System.Diagnostics.Process
             {
                 StartInfo =
                  {

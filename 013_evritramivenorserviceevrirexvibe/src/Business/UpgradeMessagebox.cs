@@ -155,6 +155,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             {
                 init_title = FlashContext.SingleInstance.LanuageService.Translate(title);
                 init_content = FlashContext.SingleInstance.LanuageService.Translate(content);
+                buttonContentEx = new string[buttonContent.Length];
                 for (int i=0;i< buttonContent.Length;i++)
                 {
                     buttonContentEx[i] = FlashContext.SingleInstance.LanuageService.Translate(buttonContent[i]);

@@ -41,14 +41,22 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
         }
         private void DownloadManager_DownloadStatusChanged(object sender, RemoteDownloadStatusEventArgs e)
         {
-            if (!_downlaodTasks.ContainsKey(e.FileUrl))
+            Action<DownloadStatus> callback;
+            lock (this)
             {
-                return;
+                if (!_downlaodTasks.TryGetValue(e.FileUrl, out callback))
+                {
+                    return;
+                }
             }
             switch (e.Status)
             {
                 case DownloadStatus.Complete:
-                    _downlaodTasks[e.FileUrl]?.Invoke(DownloadStatus.Complete);
+                    lock (this)
+                    {
+                        _downlaodTasks.Remove(e.FileUrl);
+                    }
+                    callback?.Invoke(DownloadStatus.Complete);
                     break;
                 default:
                     break;
@@ -70,6 +78,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                     if (!_downlaodTasks.ContainsKey(resource.ResourceUrl))
                     {
                         _downlaodTasks.Add(resource.ResourceUrl, callback);
+                    }
+                    else
+                    {
+                        _downlaodTasks[resource.ResourceUrl] += callback;
                     }
                 }
             }

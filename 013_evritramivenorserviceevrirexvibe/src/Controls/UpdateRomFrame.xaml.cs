@@ -146,11 +146,12 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
             LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.Controls.UpdateRomFrame.DeviceStatusChanged: DeviceStatus WM_DEVICE_OFFLINE ");
             if (ApplcationClass.Flashing)
             {
-                if (m_flashRunner != null && m_flashRunner.CanCancel)
+                FlashWorkflowRunner runner = m_flashRunner;
+                if (runner != null && runner.CanCancel)
                 {
                     Task.Factory.StartNew(() =>
                     {
-                        m_flashRunner.Cancel();
+                        runner.Cancel();
                     });
                 }
             }
