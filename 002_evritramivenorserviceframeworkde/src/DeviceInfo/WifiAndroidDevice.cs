@@ -509,7 +509,7 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceInfo
             {
                 retStr = _PropInfo.GetProp("ro.serialno");
             }
-            return retStr.Trim();
+            return retStr == null ? string.Empty : retStr.Trim();
         }
 
         private string GetHwCode()

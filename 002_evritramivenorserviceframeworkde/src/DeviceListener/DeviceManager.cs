@@ -58,13 +58,16 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceListener
 
         private object deviceLock = new object();
         private Dictionary<string, DeviceArgs> _Devices = new Dictionary<string, DeviceArgs>();
+        /// <summary>
+        /// A copy taken under the lock, so a caller can enumerate it while a scan goes on.
+        /// </summary>
         public Dictionary<string, DeviceArgs> Devices
         {
             get
             {
                 lock (deviceLock)
                 {
-                    return _Devices;
+                    return new Dictionary<string, DeviceArgs>(_Devices);
                 }
             }
         }
@@ -78,16 +81,15 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceListener
         private void ScanTimerHandler(object sender, ElapsedEventArgs e)
         {
             // A one-second tick can fire while the last scan is still running; this check skips
-            // the new tick instead of running two scans at once.
-            if (System.Threading.Interlocked.Read(ref _sacnlocker) != 0)
+            // the new tick instead of running two scans at once. The counter is raised in the same
+            // step as the check, so two ticks cannot both pass it.
+            if (System.Threading.Interlocked.CompareExchange(ref _sacnlocker, 1, 0) != 0)
             {
                 return;
             }
             try
             {
-                // The counter is raised inside try, so the finally always brings it back to zero,
-                // even when ScanDevice throws.
-                System.Threading.Interlocked.Increment(ref _sacnlocker);
+                // The finally always brings the counter back to zero, even when ScanDevice throws.
                 this.ScanDevice();
             }
             finally
@@ -193,11 +195,12 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceListener
         /// </summary>
         private DeviceDataEx findNewDeviceByWmi()
         {
-            using (var collect = wmiSearcher.Get().GetEnumerator())
+            using (var results = wmiSearcher.Get())
+            using (var collect = results.GetEnumerator())
             {
                 while (collect.MoveNext())
                 {
-                    var device = (ManagementObject)collect.Current;
+                    using var device = (ManagementObject)collect.Current;
                     var manufacturer = device["Manufacturer"];
                     var pnpid = device["PNPDeviceID"];
                     var serial = string.Empty;
