@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using evritra.mivenor.service.framework.services.Device;
 using evritra.mivenor.service.framework.smartdevice;
 using Xunit;
@@ -100,6 +101,25 @@ namespace tests
             Assert.Equal("EVRIREX_Recovery", end.StepName);
             Assert.Equal(Result.Failed, end.OverallResult);
             Assert.True(end.Progress < 100);
+        }
+
+        [Fact]
+        public void WaitForAdbPassesOnlyWhenAPhoneIsFound()
+        {
+            Func<int, Result> wait = timeout =>
+            {
+                string recipe = "{\"Name\":\"wait\",\"UseCase\":\"EVRIREX_Recovery\",\"Steps\":[{\"Name\":\"Wait\",\"Step\":\"WaitConnectByAdb\",\"Args\":{\"PromptText\":\"Connect\",\"Timeout\":" + timeout + "}}]}";
+                Assert.True(Run(UseCase.EVRIREX_Recovery, Device.Instance, recipe));
+                return handler.Last("step").OverallResult;
+            };
+
+            prompts.Token = new CancellationToken(true);
+            Assert.Equal(Result.Failed, wait(10000));
+            Assert.Equal(Result.Failed, wait(0));
+
+            phone.Write("mode", "adb");
+            prompts.Token = CancellationToken.None;
+            Assert.Equal(Result.Passed, wait(10000));
         }
 
         [Fact]

@@ -63,15 +63,15 @@ namespace evritra.mivenor.service.framework.smartdevice
         /// </summary>
         public void AddResult(string name, SortedList<string, Object> details)
         {
-            this.ResultID = GlobalFun.Uuid();
-            this.ResultCount += 1;
-
-            details["name"] = name;
-            details["index"] = this.ResultCount;
-
-            Tuple<string, SortedList<string, object>> result = new Tuple<string, SortedList<string, object>>(name, details);
             lock (this.Lock)
             {
+                this.ResultID = GlobalFun.Uuid();
+                this.ResultCount += 1;
+
+                details["name"] = name;
+                details["index"] = this.ResultCount;
+
+                Tuple<string, SortedList<string, object>> result = new Tuple<string, SortedList<string, object>>(name, details);
 
                 // The overall result is updated before the notification, so listeners see a state
                 // that includes this step.

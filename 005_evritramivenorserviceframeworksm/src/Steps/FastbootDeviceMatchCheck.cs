@@ -37,9 +37,9 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
             {
                 response = ProcessShell .Instance.Shell(Device.Instance.ID, "getvar sku", timeOut, fastboot_path);
                 sku = GetValueFromResp(response, "sku");
-                // Only the first pass, while i is 1, pauses one second and retries. The loop check
-                // then drops i to 0, so at most two reads are made.
-                if (i > 0 && (sku == null || _ReadError.Exists(n => sku.ToLowerInvariant().Contains(n))))
+                // Only the first pass, while i is 1, pauses one second and retries, also after an
+                // empty reply. The loop check then drops i to 0, so at most two reads are made.
+                if (i > 0 && (string.IsNullOrEmpty(sku) || _ReadError.Exists(n => sku.ToLowerInvariant().Contains(n))))
                 {
                     System.Threading.Thread.Sleep(1000);
                     continue;

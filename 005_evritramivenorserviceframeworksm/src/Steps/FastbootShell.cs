@@ -67,15 +67,16 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
             BusinessLog.Instance.Write(LogLevel.INFO, Log.UseCase.ToString(), msg);
 
 
-            // Substring match: any word containing "fail" or "error" fails the step.
-            if (response.Contains("error") || response.Contains("fail"))
+            // Substring match: any word containing "fail" or "error" fails the step, as does no
+            // reply at all.
+            if (response == null || response.Contains("error") || response.Contains("fail"))
             {
                 stepResult = Result.Failed;
             }
 
             // Split always returns at least one element, so a reply without "\r\n" is passed
             // whole.
-            string[] lines = response.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+            string[] lines = (response ?? string.Empty).Split(new string[] { "\r\n" }, StringSplitOptions.None);
             if (lines != null && lines.Length > 0)
             {
                 SetPreCondition(lines[0]);

@@ -29,10 +29,11 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
             string devicePath = Info.Args.DevicePath;
             // Subfolders are searched too, but each zip lands directly in devicePath by file name
             // alone. Same-named zips from different subfolders therefore target one device path.
+            // The device path is joined with "/", whatever the host's separator.
             foreach (string file in Directory.GetFiles(sourcePath, "*.zip", SearchOption.AllDirectories))
             {
                 string fileName = Path.GetFileName(file);
-                Smart.DeviceOperator.PushFile(deviceID, file, Path.Combine(devicePath, fileName));
+                Smart.DeviceOperator.PushFile(deviceID, file, devicePath.TrimEnd('/') + "/" + fileName);
             }
 
             // Passed is recorded even when no zip was found.

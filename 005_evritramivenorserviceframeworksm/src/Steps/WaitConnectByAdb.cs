@@ -53,10 +53,12 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
                 }
                 return false;
             }, TaskCreationOptions.AttachedToParent);
-            // With no positive timeout the method does not wait and returns true at once, while
-            // the task keeps polling in the background.
+            // With no positive timeout the method waits until a device is found or the token is
+            // cancelled. A device counts only when the polling found one.
             if (TimeoutMilliseconds > 0)
-                timeout = task.Wait(TimeoutMilliseconds);
+                timeout = task.Wait(TimeoutMilliseconds) && task.Result;
+            else
+                timeout = task.Result;
             return timeout;
         }
     }
