@@ -198,8 +198,9 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             infos, (modelname, status) =>
             {
                 // The manager reports by model name. Callbacks for a model other than the
-                // currently loaded one must not change this step's button.
-                if (modelname != this.Resources.ModelName)
+                // currently loaded one, or after Reset or unmatch cleared Resources, must not
+                // change this step's button.
+                if (this.Resources == null || modelname != this.Resources.ModelName)
                     return;
                 switch (status)
                 {
@@ -322,7 +323,10 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     FlashContext.SingleInstance.CurrentDispatcher.BeginInvoke(new Action(() =>
                     {
                         // The path is looked up again after the download rather than reusing the
-                        // one computed before it.
+                        // one computed before it. An icon that arrives after Reset or unmatch
+                        // cleared Resources is ignored.
+                        if (Resources == null)
+                            return;
                         iconpath = RescueFlashContext.SingleInstance.DownloadManager.DownloadService.GetFilePath(Resources.IconResource.URI);
                         this.IconImageSource = ConvertIconPath2ImageSource(iconpath);
 
@@ -337,7 +341,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             ImageSource source = null;
             try {
                 string extension = System.IO.Path.GetExtension(iconPath);
-                if (string.Compare("xaml", extension, true) == 0) {
+                if (string.Compare(".xaml", extension, true) == 0) {
                     source = XamlReader.Parse(System.IO.File.ReadAllText(iconPath)) as ImageSource;
                 }
                 else {

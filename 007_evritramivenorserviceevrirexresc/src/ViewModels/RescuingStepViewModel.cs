@@ -249,6 +249,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     var ret = Messagebox.Instance.MessageBoxOneButton(string.Empty, string.Format(LangTranslation.Translate(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_DEVICE_CONFIRM), curModelName), "Apply detected info.");
 
                     _Quit = true;
+                    MessageQueue.Instance.OnQueueChanged -= new EventHandler<Object>(_MessageQueue_OnQueueChanged);
                     Messagebox.Instance.OnNotifyEvent -= new OnNotify(OnNotifyEventHandler);
                     MessageQueue.Instance.Clear();
                     MessageQueue.Instance.StopMonitor();
@@ -639,7 +640,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         /// </summary>
         private void DataCollection(bool success)
         {
-            SyncRescueFlashInfo.CurrentInfo.rescueInfo.Version = _Resources.RomResource.Name;
+            SyncRescueFlashInfo.CurrentInfo.rescueInfo.Version = _Resources.RomResource?.Name;
             SyncRescueFlashInfo.CurrentInfo.rescueInfo.RescueResult = success;
             SyncRescueFlashInfo.CurrentInfo.rescueInfo.RescueTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             SyncRescueFlashInfo.CurrentInfo.rescueInfo.category = m_mainViewModel.ResourceMatchingStepViewModel.BaseResourceParams.GetParameter("category");

@@ -292,6 +292,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     if (rescueResoueceResponse.RomResource == null)
                     {
                         GetResourceConfigFailedTips();
+                        return;
                     }
                     else
                     {
@@ -306,11 +307,11 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                         rescueResoueceResponse.ParamProperty.PropertyName : string.Empty;
 
                     ResourceMatchingStepViewModel stepViewModel =
-                        ResourceMatchingStepViewModelFactory.Create(rescueResoueceResponse.ParamProperty.PropertyValue, propertyDescription);
+                        ResourceMatchingStepViewModelFactory.Create(rescueResoueceResponse.ParamProperty?.PropertyValue, propertyDescription);
                     ResourceConditionSteps.Add(stepViewModel);
                     stepViewModel.Tag = ResourceParams;
                     stepViewModel.LoadDatasAsync(new object[] { rescueResoueceResponse.ParamValues,
-                            rescueResoueceResponse.ParamProperty.PropertyValue });
+                            rescueResoueceResponse.ParamProperty?.PropertyValue });
                     stepViewModel.ConditionMatched += StepConditionMatchedHandler;
                     stepViewModel.ConditionUnmatched += StepConditionUnmatchedHandler;
                     stepViewModel.Show();
