@@ -16,8 +16,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
         public IntPtr hModule = IntPtr.Zero;
 
         /// <summary>
-        /// The handle and count checks only log; execution continues, so a zero pointer or
-        /// mismatched arrays still reach the emitted call.
+        /// The module handle and count checks only log; execution continues, so mismatched arrays
+        /// still reach the emitted call. A zero function pointer returns null.
         /// </summary>
         public object Invoke(object[] ObjArray_Parameter, Type[] TypeArray_ParameterType, ArgPossType[] ArgPossType_Parameter, Type Type_Return)
         {
@@ -28,6 +28,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
             if (this.funProc == IntPtr.Zero)
             {
                 LogHelper.LogInstance.Error("OneKeyFlash.DynamicDllHelper.Invoke: The Function Handle Is Null");
+                return null;
             }
             if (ObjArray_Parameter.Length != ArgPossType_Parameter.Length)
             {

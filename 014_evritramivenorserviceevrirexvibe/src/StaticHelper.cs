@@ -108,9 +108,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                     }
                     else
                     {
-                        // Encodes the UTF-16 code unit in lowercase hex without padding: a newline
-                        // (10) becomes "%a" and 'é' (233) becomes "%e9", not UTF-8 bytes.
-                        strtemp = "%" + System.Convert.ToString((int)ch1[j], 16);
+                        // Encodes the character's UTF-8 bytes as uppercase hex pairs: a newline (10)
+                        // becomes "%0A" and 'é' (233) becomes "%C3%A9".
+                        strtemp = "%" + BitConverter.ToString(System.Text.Encoding.UTF8.GetBytes(ch1[j].ToString())).Replace("-", "%");
                         str += strtemp;
                     }
                 }
@@ -248,6 +248,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
             {
 
             }
+            finally
+            {
+                file?.Close();
+            }
             return strResult;
 
         }
@@ -340,7 +344,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
         }
 
         /// <summary>
-        /// Finds the first power of 1024 that the value does not exceed, then scales back one step.
+        /// Finds the first power of 1024 above the value, then scales back one step.
         /// </summary>
         public static string ConvertStorage(float data)
         {
@@ -349,7 +353,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                 float iBuffer = data;
                 int i = 0;
                 double iTemp = 2;
-                while (iTemp > 1)
+                while (iTemp >= 1)
                 {
                     double iTemp_A = 1;
                     for (int j = 0; j <= i; j++)

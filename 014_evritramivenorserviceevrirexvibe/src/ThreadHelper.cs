@@ -70,15 +70,22 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                     handle.threadHanlde = new Thread(() =>
                     {
                         TaskStatus ts = new TaskStatus();
-                        handle.taskState = TaskState.PROCESSING;
-                        // An exception from the task ends the thread before the callback, state
-                        // update and removal from the list, and with an unhandled exception the
-                        // process ends.
-                        handle.task();
-                        ts.Success = true;
-                        if (handle.callback != null)
+                        // An exception from the task is reported to the callback as a failure.
+                        try
                         {
-                            handle.callback(ts);
+                            handle.task();
+                            ts.Success = true;
+                        }
+                        catch (Exception ex)
+                        {
+                            ts.Success = false;
+                            ts.exception = ex;
+                        }
+                        // Read once, as Stop may clear it meanwhile.
+                        Action<TaskStatus> callback = handle.callback;
+                        if (callback != null)
+                        {
+                            callback(ts);
                         }
                         handle.taskState = TaskState.COMPLETED;
                         // Removal happens under the list lock because Stop and GetTaskHandle read
@@ -91,6 +98,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                     });
                     handle.threadHanlde.IsBackground = true;
                     handle.threadHanlde.Priority = ThreadPriority.Normal;
+                    // Set before the thread starts, so a second Start finds the task running.
+                    handle.taskState = TaskState.PROCESSING;
                     handle.threadHanlde.Start();
                 }
                 
@@ -145,11 +154,16 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                     try
                     {
                         handle.callback = null;
-                        // Retries every 10 ms until Abort no longer throws; a thread that was
-                        // never started throws every time, so the loop never ends.
+                        // Retries every 10 ms until Abort no longer throws.
                         handle.threadHanlde.Abort();
                         handle.taskState = TaskState.ABORTED;
                         doing = false; // 如果没有抛出异常, exit the loop
+                    }
+                    catch (PlatformNotSupportedException)
+                    {
+                        // This runtime cannot abort a thread: the task runs on, without its
+                        // callback.
+                        doing = false;
                     }
                     catch (Exception ex)
                     {

@@ -26,10 +26,12 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
 
         private VibleFlashContext(FlashContext context)
         {
+            IHost hooked = _flashContext?.Host;
             _flashContext = context;
-            // The popup window procedure is hooked into the host each time an instance is created,
-            // so repeated Initialize calls add repeated hooks.
-            _flashContext.Host.AddHook(new System.Windows.Interop.HwndSourceHook(PopupManager.WndProc));
+            // The popup window procedure is hooked into a host once, however often an instance is
+            // created for it.
+            if (hooked != _flashContext.Host)
+                _flashContext.Host.AddHook(new System.Windows.Interop.HwndSourceHook(PopupManager.WndProc));
         }
 
         public Dispatcher CurrentSispatcher

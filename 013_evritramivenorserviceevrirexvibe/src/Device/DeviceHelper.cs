@@ -236,10 +236,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
                 int meg = 0;
                 double number = 2.0;
 
-                // Divides by rising powers of 1024 until the quotient drops to 1 or below. For 5
-                // GiB the loop stops at 1024^4, so meg becomes 3 and number ends as 5, giving
+                // Divides by rising powers of 1024 until the quotient drops below 1. For 5 GiB
+                // the loop stops at 1024^4, so meg becomes 3 and number ends as 5, giving
                 // "5.0G".
-                while (number > 1)
+                while (number >= 1)
                 {
                     double tmpb = 1;
                     for (int i = 0; i <= meg; i++)
