@@ -1,3 +1,4 @@
+using System.Globalization;
 using evritra.mivenor.service.framework.devicelistener.AdbAdptor;
 using Xunit;
 
@@ -60,6 +61,9 @@ namespace tests
                 Assert.Equal(4350, info.Voltage);
                 Assert.Equal(280, info.Temperature);
                 Assert.Equal("Li-poly", info.Technology);
+
+                phone.Write("eol", "crlf");
+                Assert.True(Battery.GetBatteryInfo().ACPowerConnecting);
             }
         }
 
@@ -84,7 +88,17 @@ namespace tests
             using (StubPhone phone = new StubPhone())
             {
                 phone.Write("storage", "/storage/emulated/0\n/storage/emulated/0 512M 128.5M 383.5M 4096\n/storage/sdcard1 2G 1G 1024K 4096\n");
-                StorageInfo info = Storage.GetStorageInfo();
+                CultureInfo culture = CultureInfo.CurrentCulture;
+                StorageInfo info;
+                try
+                {
+                    CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                    info = Storage.GetStorageInfo();
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = culture;
+                }
 
                 Assert.Equal("/storage/emulated/0", info.InternalStoragePath);
                 Assert.Equal(512f * 1024 * 1024, info.InternalStorageTotal);

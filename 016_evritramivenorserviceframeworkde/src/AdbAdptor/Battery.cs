@@ -97,7 +97,7 @@ namespace evritra.mivenor.service.framework.devicelistener.AdbAdptor
                     {
                         if (match.Contains("Current Battery Service state"))
                         {
-                            result = match + reader.ReadToEnd();
+                            result = match + Environment.NewLine + reader.ReadToEnd();
                             break;
                         }
                         else

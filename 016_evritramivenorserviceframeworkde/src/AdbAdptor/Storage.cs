@@ -85,7 +85,7 @@ namespace evritra.mivenor.service.framework.devicelistener.AdbAdptor
             float size;
             try
             {
-                size = float.Parse(sizestr);
+                size = float.Parse(sizestr, System.Globalization.CultureInfo.InvariantCulture);
             }
             catch (Exception)
             {
@@ -143,16 +143,16 @@ namespace evritra.mivenor.service.framework.devicelistener.AdbAdptor
                                 // Columns are filesystem, size, used and free, so indexes 1 to 3
                                 // hold the figures.
                                 string[] infoitems = infoline.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-                                if (infoitems.Length > 2)
+                                if (infoitems.Length > 1)
                                 {
                                     total = RestoreFromFormatSize(infoitems[1]);
                                 }
-                                if (infoitems.Length > 3)
+                                if (infoitems.Length > 2)
                                 {
                                     used = RestoreFromFormatSize(infoitems[2]);
                                 }
 
-                                if (infoitems.Length > 4)
+                                if (infoitems.Length > 3)
                                 {
                                     free = RestoreFromFormatSize(infoitems[3]);
                                 }

@@ -107,7 +107,8 @@ namespace evritra.mivenor.service.framework.devicelistener.UsbSdkListener
                 {
                     try
                     {
-                        sock.Disconnect(false);
+                        if (sock.Connected)
+                            sock.Disconnect(false);
                         sock.Close();
                     }
                     catch (Exception)
@@ -259,7 +260,7 @@ namespace evritra.mivenor.service.framework.devicelistener.UsbSdkListener
                 return false;
             }
 
-            Process p = new Process();
+            using Process p = new Process();
             p.StartInfo.FileName = "cmd.exe";
             p.StartInfo.UseShellExecute = false;
             p.StartInfo.RedirectStandardInput = true;

@@ -240,8 +240,8 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                 usbStartCallbackPtr = ConvertDelegate2IntPtr(callback);
             }
             
-            // If Initialize failed to load the library, this delegate is still null and the call
-            // throws.
+            // If Initialize failed to load the library, or Stop freed it, this delegate is null
+            // and the call throws.
             m_usbStart(usbStartCallbackPtr);
         }
 
@@ -276,6 +276,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                     DynamicDllHelper.FreeLibrary(husbSdkHandle);
                     LogHelper.LogInstance.Info("evritra.mivenor.service.framework.devicelistener.usbsdk.Dispose: FreeLibrary USBSDK.DLL Success");
                     callback = null;
+                    m_usbStart = null;
                     usbStartCallbackPtr = IntPtr.Zero;
                     husbSdkHandle = IntPtr.Zero;
                 }
@@ -454,6 +455,8 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                     m_adbdevice.TakeSnapShot();
 
                     device.Initialize(ref m_adbdevice.Properties);
+                    AndroidDevice onlineDevice = device;
+                    AdbDevice onlineAdbDevice = m_adbdevice;
                     
                     // Reading the IMEI may be slow, so it runs on a background thread that does
                     // not keep the process alive, and the callback returns at once.
@@ -461,14 +464,14 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                         {
                             try
                             {
-                                if(device != null)
+                                if(onlineDevice == device)
                                 {
-                                    // The lambda reads the device and m_adbdevice fields when it
-                                    // runs, so an offline event in between can null them; the null
-                                    // check covers only the device.
-                                    this.CheckIMEI(ref device,this.m_adbdevice);
+                                    // The lambda keeps this device and its snapshot, as an offline
+                                    // event in between nulls the fields; a device that has gone is
+                                    // neither finished nor reported online.
+                                    this.CheckIMEI(ref onlineDevice, onlineAdbDevice);
 
-                                    initializeFinish = true;
+                                    initializeFinish = onlineDevice == device;
                                 }
                             }
                             catch (System.Exception)
@@ -477,9 +480,10 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                             finally
                             {
                                  // The online event fires even if the IMEI read throws, so
-                                 // listeners always hear of the device, possibly with incomplete
-                                 // numbers.
-                                 this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.DEVICE_ONLINE, device));
+                                 // listeners always hear of a device still online, possibly with
+                                 // incomplete numbers.
+                                 if (onlineDevice == device)
+                                     this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.DEVICE_ONLINE, onlineDevice));
                             }
                            
                         }));
