@@ -22,7 +22,7 @@ namespace evritra.mivenor.service.evrirex.phoneManager.Business
 
         /// <summary>
         /// Set by the running job through the handler passed to it, so Cancel reaches whichever
-        /// worker is active now.
+        /// worker is active now; cleared when a job starts.
         /// </summary>
         private static IWorker Worker
         {
@@ -45,6 +45,7 @@ namespace evritra.mivenor.service.evrirex.phoneManager.Business
             // The shared view model is reset and told Normal before the job starts, so leftovers
             // from the previous run never show.
             ProgressWindowViewModel.Instance.Reset();
+            Worker = null;
             if (callback != null)
             {
                 callback(ProgressStatus.Normal);
