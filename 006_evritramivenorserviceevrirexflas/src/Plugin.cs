@@ -80,13 +80,17 @@ namespace evritra.mivenor.service.evrirex.flash
             // Every dispatcher captured here belongs to the calling thread, so CreateControl must
             // run on the UI thread.
             Adorners.CurrentDispatcher = Dispatcher.CurrentDispatcher;
+            mainwindow?.Close();
             mainwindow = new Window();
             FlashContext.SingleInstance.CurrentDispatcher = Dispatcher.CurrentDispatcher;
             // The dispatcher is stored before subscribing to window messages, because the handler
             // marshals through it.
             HostProxy.SingleInstance.Initialize(_host, Dispatcher.CurrentDispatcher);
 
-            var wrapper = new WindowMessageEventWrapper();
+            // The wrapper of an earlier call is let go, so the host keeps one subscription.
+            if (wrapper != null)
+                FlashContext.SingleInstance.Host.WindowMessageGenerated -= wrapper.OnWindowMessageGenerated;
+            wrapper = new WindowMessageEventWrapper();
             wrapper.WindowMessageGenerated += Wrapper_WindowMessageGenerated;
             FlashContext.SingleInstance.Host.WindowMessageGenerated += wrapper.OnWindowMessageGenerated;
 
@@ -110,6 +114,9 @@ namespace evritra.mivenor.service.evrirex.flash
         public override void Dispose()
         {
             base.Dispose();
+            if (wrapper != null)
+                FlashContext.SingleInstance.Host.WindowMessageGenerated -= wrapper.OnWindowMessageGenerated;
+            mainwindow?.Close();
             // Clearing mainView means a repeated Dispose does not dispose the view again.
             if (mainView != null)
             {
@@ -134,6 +141,7 @@ namespace evritra.mivenor.service.evrirex.flash
         private MainView mainView;
         private IHost _host;
         private Window mainwindow;
+        private WindowMessageEventWrapper wrapper;
         #endregion
     }
 }

@@ -64,12 +64,12 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
             HostProxy.SingleInstance.CurrentDispatcher.Invoke(new Action(() =>
             {
                 // Jumps to the over-the-air view only if the chooser is still current and a device
-                // is connected; every other case shows the chooser.
+                // is connected; otherwise the chooser stays, and a view opened meanwhile is kept.
                 if (this.CurrentContent == this.FlashForkView && device != null)
                 {
                     ShowVibeFlash(device);
                 }
-                else
+                else if (this.CurrentContent == this.FlashForkView)
                 {
                     ShowDefaultView();
                 }
