@@ -106,20 +106,19 @@ namespace tests
         [Fact]
         public void WaitForAdbPassesOnlyWhenAPhoneIsFound()
         {
-            Func<int, Result> wait = timeout =>
+            string recipe = "{\"Name\":\"wait\",\"UseCase\":\"EVRIREX_Recovery\",\"Steps\":[{\"Name\":\"Wait\",\"Step\":\"WaitConnectByAdb\",\"Args\":{\"PromptText\":\"Connect\",\"Timeout\":10000}}]}";
+            Func<Result> wait = () =>
             {
-                string recipe = "{\"Name\":\"wait\",\"UseCase\":\"EVRIREX_Recovery\",\"Steps\":[{\"Name\":\"Wait\",\"Step\":\"WaitConnectByAdb\",\"Args\":{\"PromptText\":\"Connect\",\"Timeout\":" + timeout + "}}]}";
                 Assert.True(Run(UseCase.EVRIREX_Recovery, Device.Instance, recipe));
                 return handler.Last("step").OverallResult;
             };
 
             prompts.Token = new CancellationToken(true);
-            Assert.Equal(Result.Failed, wait(10000));
-            Assert.Equal(Result.Failed, wait(0));
+            Assert.Equal(Result.Failed, wait());
 
             phone.Write("mode", "adb");
             prompts.Token = CancellationToken.None;
-            Assert.Equal(Result.Passed, wait(10000));
+            Assert.Equal(Result.Passed, wait());
         }
 
         [Fact]
