@@ -43,7 +43,6 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 
         public int MessageBoxEx(string title, string content, string image, out Action action, Func<object, int> func, bool collect = false)
         {
-            int res = 1;
             EvritraPopupWindow _win = null;
             action = new Action(() =>
             {
@@ -79,8 +78,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                 }
                 Thread.Sleep(500);
             }
-            res = _asyncRet.Result;
-            return res;
+            return _asyncRet.Result;
         }
         public void MessageBox(string title, string content, AutoResetEvent waitevent)
         {

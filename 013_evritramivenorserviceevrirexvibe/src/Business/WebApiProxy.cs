@@ -48,14 +48,14 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                 {
                     return;
                 }
+                if (e.Status == DownloadStatus.Complete)
+                {
+                    _downlaodTasks.Remove(e.FileUrl);
+                }
             }
             switch (e.Status)
             {
                 case DownloadStatus.Complete:
-                    lock (this)
-                    {
-                        _downlaodTasks.Remove(e.FileUrl);
-                    }
                     callback?.Invoke(DownloadStatus.Complete);
                     break;
                 default:
