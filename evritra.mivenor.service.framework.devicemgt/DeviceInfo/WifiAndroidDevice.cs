@@ -464,14 +464,14 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceInfo
         {
             get
             {
-                string catetory = _PropInfo.GetProp("ro.evritra.device");
+                string category = _PropInfo.GetProp("ro.evritra.device");
                 // Anything other than "tablet", in any letter case, missing included, is reported
                 // as "phone".
-                if (catetory == null || !catetory.ToLowerInvariant().Equals("tablet"))
+                if (category == null || !category.ToLowerInvariant().Equals("tablet"))
                 {
-                    catetory = "phone";
+                    category = "phone";
                 }
-                return catetory;
+                return category;
             }
         }
 

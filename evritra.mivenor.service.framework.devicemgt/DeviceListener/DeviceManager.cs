@@ -77,13 +77,13 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceListener
         public Action<string, string, DeviceStateEx> DeviceConnectionStatusChangedAction;
 
         private Timer _ScanTimer;
-        private long _sacnlocker = 0l;
+        private long _scanLocker = 0l;
         private void ScanTimerHandler(object sender, ElapsedEventArgs e)
         {
             // A one-second tick can fire while the last scan is still running; this check skips
             // the new tick instead of running two scans at once. The counter is raised in the same
             // step as the check, so two ticks cannot both pass it.
-            if (System.Threading.Interlocked.CompareExchange(ref _sacnlocker, 1, 0) != 0)
+            if (System.Threading.Interlocked.CompareExchange(ref _scanLocker, 1, 0) != 0)
             {
                 return;
             }
@@ -94,7 +94,7 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceListener
             }
             finally
             {
-                System.Threading.Interlocked.Decrement(ref _sacnlocker);
+                System.Threading.Interlocked.Decrement(ref _scanLocker);
             }
         }
         /// <summary>

@@ -22,7 +22,7 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceListener
             // earlier wrapper stays attached.
             add
             {
-                var h = ConvertHander(value);
+                var h = ConvertHandler(value);
                 handlers[value] = h;
                 notify.OnDeviceNotify += h;
             }
@@ -35,7 +35,7 @@ namespace evritra.mivenor.service.framework.devicemgt.DeviceListener
             }
         }
 
-        private static EventHandler<DeviceNotifyEventArgs> ConvertHander(EventHandler<String> handler)
+        private static EventHandler<DeviceNotifyEventArgs> ConvertHandler(EventHandler<String> handler)
         {
             return (sender, e) => NotifyHandler(sender, e, handler);
         }
