@@ -32,7 +32,7 @@ namespace tests
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            string settings = File.ReadAllText(Path.Combine(StubPhone.Root, "003_evritramivenorserviceframeworkho", "src", "settings.json"));
+            string settings = File.ReadAllText(Path.Combine(StubPhone.Root, "evritra.mivenor.service.framework.hostcontroller", "settings.json"));
             File.WriteAllText(Path.Combine(dir, "settings.json"), settings.Replace("127.0.0.1:8470", "127.0.0.1:" + port));
             Configurations.FilePath = Path.Combine(dir, "settings.json");
             standIn = webapi.StandIn.Start(port, Path.Combine(StubPhone.Root, "stubs", "webapi", "catalogue.json"), Path.Combine(dir, "uploads.jsonl"));
