@@ -45,7 +45,7 @@ namespace evritra.mivenor.service.framework.hostcontroller
         /// The text that the language's dictionaries give for this text as key; the text itself
         /// when they give none.
         /// </summary>
-        public string Translate(string soreceLanguage)
+        public string Translate(string sourceLanguage)
         {
             if (texts == null)
             {
@@ -55,7 +55,7 @@ namespace evritra.mivenor.service.framework.hostcontroller
                     texts.MergedDictionaries.Add((ResourceDictionary)XamlReader.Parse(File.ReadAllText(file)));
                 }
             }
-            return soreceLanguage != null && texts.Contains(soreceLanguage) ? texts[soreceLanguage] as string ?? soreceLanguage : soreceLanguage;
+            return sourceLanguage != null && texts.Contains(sourceLanguage) ? texts[sourceLanguage] as string ?? sourceLanguage : sourceLanguage;
         }
     }
 }

@@ -34,11 +34,11 @@ namespace evritra.mivenor.service.framework.hostcontroller
             // until this runs.
             this.mContainer.ComposeParts(this);
 
-            IPlugin sPlugin = GetPlugin(pluginInfo.PluginID);
+            IPlugin plugin = GetPlugin(pluginInfo.PluginID);
 
-            if (sPlugin != null)
+            if (plugin != null)
             {
-                return new Plugin(pluginInfo, sPlugin);
+                return new Plugin(pluginInfo, plugin);
             }
             else
             {

@@ -31,9 +31,9 @@ namespace evritra.mivenor.service.evrirex.rescue.common
         /// Translate does not pass through to the wrapped service; it only prefixes the input, so
         /// "Retry" becomes "tra_Retry".
         /// </summary>
-        public string Translate(string soreceLanguage)
+        public string Translate(string sourceLanguage)
         {
-            return "tra_" + soreceLanguage;
+            return "tra_" + sourceLanguage;
         }
     }
 }

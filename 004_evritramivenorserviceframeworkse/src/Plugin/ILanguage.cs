@@ -14,6 +14,6 @@ namespace evritra.mivenor.service.framework.services
 
         bool IsNeedTranslate();
 
-        string Translate(string soreceLanguage);
+        string Translate(string sourceLanguage);
     }
 }
