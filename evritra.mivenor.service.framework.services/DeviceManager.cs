@@ -34,7 +34,7 @@ namespace evritra.mivenor.service.framework.services
         /// <summary>
         /// The phone online now; null when none is.
         /// </summary>
-        public DeviceInfoModel GetConnectDevcieInfo()
+        public DeviceInfoModel GetConnectDeviceInfo()
         {
             DeviceStatus status = Device.Device.Instance.CurrentStatus;
             return status == DeviceStatus.WM_DEVICE_ONLINE ? new DeviceInfoModel { Status = status } : null;
@@ -43,7 +43,7 @@ namespace evritra.mivenor.service.framework.services
         /// <summary>
         /// Tells the current status again, for a listener that has just joined.
         /// </summary>
-        public void FirDeviceStatusChanged()
+        public void FireDeviceStatusChanged()
         {
             DeviceStatus status = Device.Device.Instance.CurrentStatus;
             DeviceStatusChanged?.Invoke(this, new DeviceEventHandlerArgs(Device.Device.Instance, status, status));
@@ -81,7 +81,7 @@ namespace evritra.mivenor.service.framework.services
                 DeviceStatus previous = device.CurrentStatus;
                 device.ID = data.Serial;
                 device.ConnectSource = args.ConnectMode;
-                DeviceConnectionManager.ConntectedDevices.Remove(data.Serial);
+                DeviceConnectionManager.ConnectedDevices.Remove(data.Serial);
                 if (data.State == DeviceStateEx.Online)
                 {
                     AdbDevice snapshot = new AdbDevice();
@@ -90,7 +90,7 @@ namespace evritra.mivenor.service.framework.services
                     androidDevice.Initialize(ref snapshot.Properties);
                     device.AndroidDevice = androidDevice;
                     device.CurrentStatus = DeviceStatus.WM_DEVICE_ONLINE;
-                    DeviceConnectionManager.ConntectedDevices.Add(data.Serial);
+                    DeviceConnectionManager.ConnectedDevices.Add(data.Serial);
                 }
                 else
                 {

@@ -74,15 +74,15 @@ namespace tests
                 Assert.Single(changes);
                 Assert.Equal(DeviceStatus.WM_DEVICE_ONLINE, changes[0].CurrentStatus);
                 Assert.Equal("EVR X1", changes[0].CurrentDevice.AndroidDevice.ModelName);
-                Assert.Equal(DeviceStatus.WM_DEVICE_ONLINE, manager.GetConnectDevcieInfo().Status);
-                Assert.Equal(new[] { "EVR0000001" }, manager.DeviceConnectionManager.ConntectedDevices);
+                Assert.Equal(DeviceStatus.WM_DEVICE_ONLINE, manager.GetConnectDeviceInfo().Status);
+                Assert.Equal(new[] { "EVR0000001" }, manager.DeviceConnectionManager.ConnectedDevices);
 
                 data.State = DeviceStateEx.Offline;
                 manager.OnAdbDeviceStatusChanged(null, new DeviceArgs(ConnectionSourceFlag.ADB_Client, data));
                 Assert.Equal(DeviceStatus.WM_DEVICE_OFFLINE, changes[1].CurrentStatus);
                 Assert.Null(manager.CurrentDevice.AndroidDevice);
-                Assert.Empty(manager.DeviceConnectionManager.ConntectedDevices);
-                Assert.Null(manager.GetConnectDevcieInfo());
+                Assert.Empty(manager.DeviceConnectionManager.ConnectedDevices);
+                Assert.Null(manager.GetConnectDeviceInfo());
             }
         }
 

@@ -96,7 +96,7 @@ namespace evritra.mivenor.service.evrirex.flash
 
             // Created after FlashContext is initialized, because its constructor registers the
             // frame callback and reads DeviceManager.
-            MainViewModel mainViewModel = new MainViewModel(FlashContext.SingleInstance.DeviceManager.GetConnectDevcieInfo());
+            MainViewModel mainViewModel = new MainViewModel(FlashContext.SingleInstance.DeviceManager.GetConnectDeviceInfo());
             mainView = new MainView(abdPath) { DataContext = mainViewModel };
             return mainView;
         }

@@ -69,7 +69,7 @@ namespace evritra.mivenor.service.framework.services.Device {
 		/// Fire device changed.
 		/// </summary>
 		/// <param name="e">device args</param>
-		protected void FireDevicestatusChanged(DeviceEventArgs e) {
+		protected void FireDeviceStatusChanged(DeviceEventArgs e) {
 			if(OnDeviceStatusChanged == null) return;
 			// Each handler is called separately so one listener that throws, or a dead remote one,
 			// does not stop the rest from being told.

@@ -7,11 +7,11 @@ namespace evritra.mivenor.service.framework.services.Device
     /// </summary>
     public class DeviceConnectionManager
     {
-        public List<string> ConntectedDevices { get; private set; }
+        public List<string> ConnectedDevices { get; private set; }
 
         public DeviceConnectionManager()
         {
-            ConntectedDevices = new List<string>();
+            ConnectedDevices = new List<string>();
         }
     }
 }

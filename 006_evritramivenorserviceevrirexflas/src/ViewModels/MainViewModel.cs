@@ -60,7 +60,7 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
 
         private void HandleDeviceConnection()
         {
-            var device = FlashContext.SingleInstance.DeviceManager.GetConnectDevcieInfo();
+            var device = FlashContext.SingleInstance.DeviceManager.GetConnectDeviceInfo();
             HostProxy.SingleInstance.CurrentDispatcher.Invoke(new Action(() =>
             {
                 // Jumps to the over-the-air view only if the chooser is still current and a device
@@ -88,7 +88,7 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
                     // bound to the view.
                     Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                     {
-                        ShowVibeFlash(FlashContext.SingleInstance.DeviceManager.GetConnectDevcieInfo());
+                        ShowVibeFlash(FlashContext.SingleInstance.DeviceManager.GetConnectDeviceInfo());
                     }));
                 }
             }
@@ -157,7 +157,7 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
             switch (viewName)
             {
                 case "VibFlash":
-                    ShowVibeFlash(FlashContext.SingleInstance.DeviceManager.GetConnectDevcieInfo());
+                    ShowVibeFlash(FlashContext.SingleInstance.DeviceManager.GetConnectDeviceInfo());
                     break;
                 case "RescueFlash":
                     ShowRescueFlash();

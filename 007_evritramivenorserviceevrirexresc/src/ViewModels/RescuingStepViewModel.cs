@@ -492,11 +492,11 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         /// </summary>
         private bool DeviceConnectCountCheck()
         {
-            if (HostProxy.SingleInstance.DeviceManager == null || HostProxy.SingleInstance.DeviceManager.DeviceConnectionManager == null || HostProxy.SingleInstance.DeviceManager.DeviceConnectionManager.ConntectedDevices == null)
+            if (HostProxy.SingleInstance.DeviceManager == null || HostProxy.SingleInstance.DeviceManager.DeviceConnectionManager == null || HostProxy.SingleInstance.DeviceManager.DeviceConnectionManager.ConnectedDevices == null)
             {
                 return false;
             }
-            if (HostProxy.SingleInstance.DeviceManager.DeviceConnectionManager.ConntectedDevices.Count > 0)
+            if (HostProxy.SingleInstance.DeviceManager.DeviceConnectionManager.ConnectedDevices.Count > 0)
             {
                 var win = new OkWindowModel().CreateWindow(RescueFlashContext.SingleInstance.HostMainWindowHandle, "Warning", "Make sure that no device is connected.", "OK", null, true);
                 HostProxy.SingleInstance.HostMaskLayerWrapper.New(win, true, false, WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.DoNothing).ProcessWithMask(

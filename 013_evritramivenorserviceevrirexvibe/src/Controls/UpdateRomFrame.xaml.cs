@@ -216,7 +216,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
                 m_flashRunner.Dispose();
                 m_flashRunner = null;
             }
-            VibleFlashContext.SingleInstance.DeviceManager.FirDeviceStatusChanged();            
+            VibleFlashContext.SingleInstance.DeviceManager.FireDeviceStatusChanged();            
         }
 
         void CurrentDevice_OnBusinessStatusChanged(object sender, BusinessStatusChangedEventArgs e)

@@ -408,7 +408,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
 
                 case WM_DRIVER_DOWNLOADING:
                     LogHelper.LogInstance.Info("Usb sdk callback status: WM_DRIVER_DOWNLOADING");
-                    this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.DRIVER_DOWNLOADING));
+                    this.FireDeviceStatusChanged(new DeviceEventArgs(DeviceStatus.DRIVER_DOWNLOADING));
                     break;
 
                 case WM_DRIVER_DOWNLOAD_PROGRESS:
@@ -421,7 +421,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                             LogHelper.LogInstance.Info(string.Format("evritra.mivenor.service.framework.devicelistener.usbsdk.usb_sdk_event_callback: WM_DRIVER_DOWNLOAD_PROGRESS {0}", down_progress.ToString()));
                             // The progress value is parsed as an integer; a non-numeric or missing
                             // value throws into the empty catch and no progress event is raised.
-                            this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.DRIVER_DOWNLOAD_PROGRESS, int.Parse(down_progress.ToString())));
+                            this.FireDeviceStatusChanged(new DeviceEventArgs(DeviceStatus.DRIVER_DOWNLOAD_PROGRESS, int.Parse(down_progress.ToString())));
                         }
                         catch (System.Exception)
                         {
@@ -431,7 +431,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
 
                 case WM_DRIVER_INSTALLING_FAIL:
                     LogHelper.LogInstance.Info("Usb sdk callback status: WM_DRIVER_INSTALLING_FAIL");
-                    this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.DRIVER_INSTALLING_FAIL));
+                    this.FireDeviceStatusChanged(new DeviceEventArgs(DeviceStatus.DRIVER_INSTALLING_FAIL));
                     // Brief pause after the failure event before returning control to the native
                     // library.
                     Thread.Sleep(10);
@@ -439,7 +439,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
 
                 case WM_TRY_CONNECT_PHONE:
                     LogHelper.LogInstance.Info("Usb sdk callback status: WM_TRY_CONNECT_PHONE");
-                    this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.TRY_CONNECT_PHONE));
+                    this.FireDeviceStatusChanged(new DeviceEventArgs(DeviceStatus.TRY_CONNECT_PHONE));
                     break;
 
                 // An adb debug exception is handled the same way as an online event.
@@ -483,7 +483,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                                  // listeners always hear of a device still online, possibly with
                                  // incomplete numbers.
                                  if (onlineDevice == device)
-                                     this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.DEVICE_ONLINE, onlineDevice));
+                                     this.FireDeviceStatusChanged(new DeviceEventArgs(DeviceStatus.DEVICE_ONLINE, onlineDevice));
                             }
                            
                         }));
@@ -513,7 +513,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                     }
 
 
-                    this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.DEVICE_OFFLINE));
+                    this.FireDeviceStatusChanged(new DeviceEventArgs(DeviceStatus.DEVICE_OFFLINE));
                     break;
 
                 case WM_CHECKING_ADBMODE:
@@ -547,7 +547,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
                     }
 
                     this.KillAdbProcess("adb");
-                    this.FireDevicestatusChanged(new DeviceEventArgs(DeviceStatus.RESTART_ADB_SERVER));
+                    this.FireDeviceStatusChanged(new DeviceEventArgs(DeviceStatus.RESTART_ADB_SERVER));
                     break;
 
                 default:

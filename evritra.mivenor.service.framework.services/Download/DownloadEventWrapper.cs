@@ -7,7 +7,7 @@ namespace evritra.mivenor.service.framework.services.Download
     /// Relays local and remote download status to subscribers; as a MarshalByRefObject, remote
     /// clients reach it through a proxy rather than a copy.
     /// </summary>
-    public class DownloadEventWarpper : MarshalByRefObject
+    public class DownloadEventWrapper : MarshalByRefObject
     {
         /// <summary>
         /// 下载状态改变处理器

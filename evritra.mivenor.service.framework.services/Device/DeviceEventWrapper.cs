@@ -3,7 +3,7 @@ namespace evritra.mivenor.service.framework.services.Device {
 	/// Lives in the listener's domain so a remote watcher can call back into local events through a
 	/// proxy.
 	/// </summary>
-	public class DeviceEventWarpper : System.MarshalByRefObject {
+	public class DeviceEventWrapper : System.MarshalByRefObject {
 		public override object InitializeLifetimeService() {
 			return null;
 		}
