@@ -61,7 +61,7 @@ namespace evritra.mivenor.service.framework.smartdevice
         /// </summary>
         protected string LoadToolPath()
         {
-            string tool = Recipe.Info.Resources.GetResource(RecipeResources.TooL);
+            string tool = Recipe.Info.Resources.GetResource(RecipeResources.Tool);
             if (string.IsNullOrEmpty(tool))
             {
                 return "fastboot";

@@ -16,6 +16,6 @@ namespace evritra.mivenor.service.framework.smartdevice
         /// <summary>
         /// Passes the tag and content to every handler in the list.
         /// </summary>
-        void Notity(string tag, object content);
+        void Notify(string tag, object content);
     }
 }

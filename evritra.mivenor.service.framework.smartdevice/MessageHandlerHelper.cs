@@ -35,7 +35,7 @@ namespace evritra.mivenor.service.framework.smartdevice
             }
         }
 
-        public void Notity(string tag, object content)
+        public void Notify(string tag, object content)
         {
             IMessageHandler[] current;
             lock (handlers)

@@ -59,7 +59,7 @@ namespace evritra.mivenor.service.framework.smartdevice
                 {
                     BaseStep step = steps[i];
                     CurrentProgress = (i + 1) * 100.0 / steps.Count;
-                    MessageHandlerHelper.Instance.Notity(MessageTag.START, new RecipeMessage { Tag = MessageTag.START, Progress = CurrentProgress, StepName = step.Name, UseCase = Log.UseCase, Message = step.Name, Index = i + 1 });
+                    MessageHandlerHelper.Instance.Notify(MessageTag.START, new RecipeMessage { Tag = MessageTag.START, Progress = CurrentProgress, StepName = step.Name, UseCase = Log.UseCase, Message = step.Name, Index = i + 1 });
                     try
                     {
                         step.Run();

@@ -13,7 +13,7 @@ namespace evritra.mivenor.service.framework.smartdevice
     public class RecipeResources
     {
         public const string Rom = "Rom";
-        public const string TooL = "TooL";
+        public const string Tool = "TooL";
         public const string CountryCode = "CountryCode";
 
         public Dictionary<string, string> Resources { get; private set; }

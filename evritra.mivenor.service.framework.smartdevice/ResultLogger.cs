@@ -99,7 +99,7 @@ namespace evritra.mivenor.service.framework.smartdevice
                 content.UserQuit = this.UserQuit;
                 content.Message = this.SuccessPromptText;
 
-                MessageHandlerHelper.Instance.Notity("step", content);
+                MessageHandlerHelper.Instance.Notify("step", content);
             }
         }
 

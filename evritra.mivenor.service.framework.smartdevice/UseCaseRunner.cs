@@ -67,13 +67,13 @@ namespace evritra.mivenor.service.framework.smartdevice
             // recipe loads.
             recipeInfo.Args.Device = device;
 
-            Recipe test = new Recipe();
+            Recipe recipe = new Recipe();
             try
             {
-                test.Load(recipeInfo);
+                recipe.Load(recipeInfo);
                 // The use case is set only after Load succeeds, because step logging tags its
                 // entries with it.
-                test.Log.UseCase = useCase;
+                recipe.Log.UseCase = useCase;
             }
             catch (Exception ex)
             {
@@ -84,7 +84,7 @@ namespace evritra.mivenor.service.framework.smartdevice
                 return false;
             }
 
-            var threadFunc = new ThreadStart(test.Run);
+            var threadFunc = new ThreadStart(recipe.Run);
             var thread = CustomThread.Instance.RunThread(threadFunc);
             // The thread has already started at this point; joining only changes whether this call
             // waits for it.

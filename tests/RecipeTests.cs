@@ -31,7 +31,7 @@ namespace tests
         private bool Run(UseCase useCase, Device device, string recipe)
         {
             RecipeResources resources = new RecipeResources();
-            resources.AddResource(RecipeResources.TooL, Path.Combine(StubPhone.Root, "stubs", "fastboot"));
+            resources.AddResource(RecipeResources.Tool, Path.Combine(StubPhone.Root, "stubs", "fastboot"));
             return new UseCaseRunner().Run(useCase, device, recipe, resources, false);
         }
 

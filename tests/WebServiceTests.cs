@@ -125,7 +125,7 @@ namespace tests
                     Assert.Contains(Download(manager, new DownloadInfo { DownloadUrl = (string)file["URI"], MD5 = (string)file["MD5"] })[^1], new[] { DownloadStatus.Finished, DownloadStatus.AlreadyFinished });
                     recipeResources.AddResource(key, (string)file["URI"]);
                 }
-                recipeResources.AddResource(RecipeResources.TooL, Path.Combine(StubPhone.Root, "stubs", "fastboot"));
+                recipeResources.AddResource(RecipeResources.Tool, Path.Combine(StubPhone.Root, "stubs", "fastboot"));
                 MessageBoxHelper.Instance.Message = new Prompts { Answer = true };
                 Device.Instance.ID = "EVR0000001";
 

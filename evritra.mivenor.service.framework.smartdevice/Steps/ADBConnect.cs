@@ -14,10 +14,10 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
             Device device = Recipe.Info.Args.Device;
             // Defaults to 180 seconds. Timeout is given in milliseconds, so 60000 becomes 60
             // seconds, and integer division drops the remainder.
-            int conndectionTime = 180;
+            int connectionTime = 180;
             if (Info.Args.Timeout != null)
             {
-                conndectionTime = Info.Args.Timeout / 1000;
+                connectionTime = Info.Args.Timeout / 1000;
             }
 
             DateTime start = DateTime.Now;
@@ -32,7 +32,7 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
                 }
                 catch (Exception)
                 {
-                    if (DateTime.Now.Subtract(start).TotalSeconds < conndectionTime)
+                    if (DateTime.Now.Subtract(start).TotalSeconds < connectionTime)
                     {
                         // Polls every 5 seconds, so the actual wait can run up to about one
                         // interval past the timeout.

@@ -35,7 +35,7 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
             string fastboot_path = LoadToolPath();
             do
             {
-                response = ProcessShell .Instance.Shell(Device.Instance.ID, "getvar sku", timeOut, fastboot_path);
+                response = ProcessShell.Instance.Shell(Device.Instance.ID, "getvar sku", timeOut, fastboot_path);
                 sku = GetValueFromResp(response, "sku");
                 // Only the first pass, while i is 1, pauses one second and retries, also after an
                 // empty reply. The loop check then drops i to 0, so at most two reads are made.

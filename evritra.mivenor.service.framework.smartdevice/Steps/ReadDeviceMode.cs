@@ -11,9 +11,9 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
         {
             Device device = Recipe.Info.Args.Device;
             // The connection source, not the device ID, is stored as the precondition.
-            string deviceID = device.ConnectSource.ToString();
+            string connectSource = device.ConnectSource.ToString();
 
-            SetPreCondition(deviceID);
+            SetPreCondition(connectSource);
             // Passed follows whenever SetPreCondition returns.
             Log.AddResult(Name, Result.Passed);
         }

@@ -23,7 +23,7 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
         /// </summary>
         public override void Run()
         {
-            Device device = (Device)this.Recipe.Info.Args.Device;
+            Device device = this.Recipe.Info.Args.Device;
             if (device != null)
             {
                 m_deviceId = device.ID;
@@ -46,7 +46,7 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
             ReadTrackId();
             Log.AddResult(Name, Result.Passed);
             RecipeMessage msg = new RecipeMessage() { Message = Log.Info, UseCase = Log.UseCase };
-            MessageHandlerHelper.Instance.Notity("data", msg);
+            MessageHandlerHelper.Instance.Notify("data", msg);
         }
 
         private void ReadSku()
@@ -65,8 +65,8 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
         private void ReadImei()
         {
             string element = "imei";
-            string modelName = Do(element);
-            Log.AddInfo("imei", modelName);
+            string imei = Do(element);
+            Log.AddInfo("imei", imei);
         }
 
         

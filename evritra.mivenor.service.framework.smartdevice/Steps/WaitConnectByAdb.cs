@@ -37,12 +37,12 @@ namespace evritra.mivenor.service.framework.smartdevice.Steps
         protected bool FindAdbDevice(object e)
         {
             var timeout = true;
-            var Token = (CancellationToken)e;
+            var token = (CancellationToken)e;
             var task = Task.Factory.StartNew(() =>
             {
                 // The timeout flag is shared with the task, so a wait that times out also stops
                 // the polling loop.
-                while (!Token.IsCancellationRequested & timeout)
+                while (!token.IsCancellationRequested & timeout)
                 {
                     var lstDevices = Smart.DeviceOperator.FindDevices();
                     if (lstDevices != null && lstDevices.Count > 0)

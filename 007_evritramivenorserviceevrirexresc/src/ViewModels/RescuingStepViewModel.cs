@@ -195,7 +195,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 }
                 if (this._Resources.ToolResource != null)
                 {
-                    resResources.AddResource(RecipeResources.TooL, this._Resources.ToolResource.URI);
+                    resResources.AddResource(RecipeResources.Tool, this._Resources.ToolResource.URI);
                 }
                 if (this._Resources.CountryCode != null)
                 {
