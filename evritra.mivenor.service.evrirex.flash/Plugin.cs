@@ -33,7 +33,7 @@ namespace evritra.mivenor.service.evrirex.flash
         public static readonly String Category = "Plugin-Flash";
         public static Tracker Tracker { get; private set; }
 
-        private string abdPath = string.Empty;
+        private string adbPath = string.Empty;
 
         #region 构造函数
         /// <summary>
@@ -48,7 +48,7 @@ namespace evritra.mivenor.service.evrirex.flash
             Application.Current.Resources.MergedDictionaries.Add(FlashComponentResources.SingleInstance.ResourceDictionary);
 
             PluginStartupInfo pluginStartupInfo = host.GetService<PluginStartupInfo>(nameof(PluginStartupInfo));
-            abdPath = pluginStartupInfo.AdbPath;
+            adbPath = pluginStartupInfo.AdbPath;
 
             //插件上下文初始化
             FlashContext.SingleInstance.Initialize(host);
@@ -57,7 +57,7 @@ namespace evritra.mivenor.service.evrirex.flash
             ResourceDictionary languageConfig =
                 (ResourceDictionary)XamlReader.Parse(
                     File.ReadAllText(
-                        Path.Combine(FlashContext.SingleInstance.LanuageService.GetLanguageRootDir(),
+                        Path.Combine(FlashContext.SingleInstance.LanguageService.GetLanguageRootDir(),
                             "8ab04aa975e34f1ca4f9dc3a81374e2c")));
             // Merged after the theme dictionary, so a language entry with the same key takes
             // precedence.
@@ -97,7 +97,7 @@ namespace evritra.mivenor.service.evrirex.flash
             // Created after FlashContext is initialized, because its constructor registers the
             // frame callback and reads DeviceManager.
             MainViewModel mainViewModel = new MainViewModel(FlashContext.SingleInstance.DeviceManager.GetConnectDeviceInfo());
-            mainView = new MainView(abdPath) { DataContext = mainViewModel };
+            mainView = new MainView(adbPath) { DataContext = mainViewModel };
             return mainView;
         }
 

@@ -109,7 +109,7 @@ namespace evritra.mivenor.service.evrirex.rescue.common
         {
             get
             {
-                return _context.LanuageService;
+                return _context.LanguageService;
             }
         }
     }

@@ -119,7 +119,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
         {
             get
             {
-                return _flashContext.LanuageService;
+                return _flashContext.LanguageService;
             }
         }
 
@@ -131,11 +131,11 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
             }
         }
 
-        public IHostNavigation HostNavgationService
+        public IHostNavigation HostNavigationService
         {
             get
             {
-                return _flashContext.HostNavgationService;
+                return _flashContext.HostNavigationService;
             }
         }
     }

@@ -171,16 +171,13 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
 
         private void ShowVibeFlash(DeviceInfoModel deviceInfo)
         {
-            FrameworkElement frameworkElement = null;
-
             // The plugin is built once, so deviceInfo only reaches it on the first call; later
             // calls reuse that view.
             if (this.VibeFlashView == null)
             {
                 var plugin = new evritra.mivenor.service.evrirex.vibeflash.Plugin(FlashContext.SingleInstance, deviceInfo, Plugin.Tracker);
                 plugin.Init(FlashContext.SingleInstance.Host);
-                frameworkElement = plugin.CreateControl();
-                this.VibeFlashView = frameworkElement;
+                this.VibeFlashView = plugin.CreateControl();
             }
 
             //set google tracker
@@ -191,18 +188,15 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
 
         private void ShowRescueFlash()
         {
-            FrameworkElement frameworkElement = null;
-
             if (this.RescueFlashView == null)
             {
 
                 var plugin = new evritra.mivenor.service.evrirex.rescue.Plugin(FlashContext.SingleInstance, Plugin.Tracker);
                 plugin.Init(FlashContext.SingleInstance.Host);
-                frameworkElement = plugin.CreateControl();
-                this.RescueFlashView = frameworkElement;
+                this.RescueFlashView = plugin.CreateControl();
             }
 
-            ((ViewModelBase)(this.RescueFlashView.DataContext as evritra.mivenor.service.evrirex.rescue.ViewModels.MainViewModel).ResuceDataContext).LoadData();
+            (this.RescueFlashView.DataContext as evritra.mivenor.service.evrirex.rescue.ViewModels.MainViewModel).ResuceDataContext.LoadData();
 
             //set google tracker
             SetPluginScreen(Plugin.RescueScreenName);

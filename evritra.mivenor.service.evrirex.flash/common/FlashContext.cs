@@ -34,9 +34,9 @@ namespace evritra.mivenor.service.evrirex.flash.common
             Host = host;
             DeviceManager = host.GetService<DeviceManager>(nameof(DeviceManager));
             DownloadManager = host.GetService<DownloadManager>(nameof(DownloadManager));
-            LanuageService = host.GetService<ILanguage>(nameof(ILanguage));
+            LanguageService = host.GetService<ILanguage>(nameof(ILanguage));
             HostOperationService = host.GetService<IHostOperationService>(nameof(IHostOperationService));
-            HostNavgationService = host.GetService<IHostNavigation>(nameof(IHostNavigation));
+            HostNavigationService = host.GetService<IHostNavigation>(nameof(IHostNavigation));
         }
 
         public IHost Host { get; private set; }
@@ -52,11 +52,11 @@ namespace evritra.mivenor.service.evrirex.flash.common
 
         public DownloadManager DownloadManager { get; private set; }
 
-        public ILanguage LanuageService { get; private set; }
+        public ILanguage LanguageService { get; private set; }
 
         public IHostOperationService HostOperationService { get; private set; }
 
-        public IHostNavigation HostNavgationService { get; private set; }
+        public IHostNavigation HostNavigationService { get; private set; }
 
         public LogHelper Logger
         {

@@ -101,10 +101,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             int res = 1;
             string show_title = title;
             string show_content = content;
-            if (FlashContext.SingleInstance.LanuageService.IsNeedTranslate())
+            if (FlashContext.SingleInstance.LanguageService.IsNeedTranslate())
             {
-                show_title = FlashContext.SingleInstance.LanuageService.Translate(title);
-                show_content = FlashContext.SingleInstance.LanuageService.Translate(content);
+                show_title = FlashContext.SingleInstance.LanguageService.Translate(title);
+                show_content = FlashContext.SingleInstance.LanguageService.Translate(content);
             }
             
             EvritraPopupWindow _win = null;
@@ -149,14 +149,14 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 
             string[] buttonContentEx = buttonContent;
 
-            if (FlashContext.SingleInstance.LanuageService.IsNeedTranslate())
+            if (FlashContext.SingleInstance.LanguageService.IsNeedTranslate())
             {
-                init_title = FlashContext.SingleInstance.LanuageService.Translate(title);
-                init_content = FlashContext.SingleInstance.LanuageService.Translate(content);
+                init_title = FlashContext.SingleInstance.LanguageService.Translate(title);
+                init_content = FlashContext.SingleInstance.LanguageService.Translate(content);
                 buttonContentEx = new string[buttonContent.Length];
                 for (int i=0;i< buttonContent.Length;i++)
                 {
-                    buttonContentEx[i] = FlashContext.SingleInstance.LanuageService.Translate(buttonContent[i]);
+                    buttonContentEx[i] = FlashContext.SingleInstance.LanguageService.Translate(buttonContent[i]);
                 }
             }
             
