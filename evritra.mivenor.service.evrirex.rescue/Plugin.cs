@@ -15,7 +15,7 @@ namespace evritra.mivenor.service.evrirex.rescue
         public static readonly string Category = "evrirex-plugin-Flash-Rescue";
 
         private MainView m_BrickFlashFrame;
-        public static Dispatcher MainDispathcer { get; private set; }
+        public static Dispatcher MainDispatcher { get; private set; }
 
         public static Tracker Tracker { get; private set; }
 
@@ -38,7 +38,7 @@ namespace evritra.mivenor.service.evrirex.rescue
         public override FrameworkElement CreateControl()
         {
             // Captures the dispatcher of whichever thread calls CreateControl.
-            MainDispathcer = Dispatcher.CurrentDispatcher;
+            MainDispatcher = Dispatcher.CurrentDispatcher;
             m_BrickFlashFrame = new MainView()
             {
                 DataContext = new MainViewModel()

@@ -38,12 +38,12 @@ namespace evritra.mivenor.service.evrirex.rescue
             RESCUE_SUCCESS_TITLE = "Rescue completed.";
             // {0} is a format placeholder for the connected device's identity, so use
             // string.Format when showing this.
-            RESUCE_FASTBOOT_DEVICE_CONFIRM
+            RESCUE_FASTBOOT_DEVICE_CONFIRM
                 = "Information you input does not match connected device.\nYour device is [{0}].\n\nWant to use it?";
-            RESUCE_FASTBOOT_CONDITION_UNMATCHED = "This device is not supported.";
+            RESCUE_FASTBOOT_CONDITION_UNMATCHED = "This device is not supported.";
             // The leading and trailing newlines and the indentation are part of the displayed
             // layout.
-            RESUCE_FASTBOOT_PARAMS_INCOMPLETE = "\n    Failed to match the connected device.\n    Reconnect device, then try again.\n";
+            RESCUE_FASTBOOT_PARAMS_INCOMPLETE = "\n    Failed to match the connected device.\n    Reconnect device, then try again.\n";
         }
 
         public readonly string RESCUE_LESS_SIZE;
@@ -54,8 +54,8 @@ namespace evritra.mivenor.service.evrirex.rescue
         public readonly string COUNTRYCODE_SETTING_SUCCESS_TITLE;
         public readonly string COUNTRYCODE_SETTING_FAILED_TITLE;
         public readonly string RESCUE_SUCCESS_TITLE;
-        public readonly string RESUCE_FASTBOOT_DEVICE_CONFIRM;
-        public readonly string RESUCE_FASTBOOT_CONDITION_UNMATCHED;
-        public readonly string RESUCE_FASTBOOT_PARAMS_INCOMPLETE;
+        public readonly string RESCUE_FASTBOOT_DEVICE_CONFIRM;
+        public readonly string RESCUE_FASTBOOT_CONDITION_UNMATCHED;
+        public readonly string RESCUE_FASTBOOT_PARAMS_INCOMPLETE;
     }
 }

@@ -196,7 +196,7 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
                 this.RescueFlashView = plugin.CreateControl();
             }
 
-            (this.RescueFlashView.DataContext as evritra.mivenor.service.evrirex.rescue.ViewModels.MainViewModel).ResuceDataContext.LoadData();
+            (this.RescueFlashView.DataContext as evritra.mivenor.service.evrirex.rescue.ViewModels.MainViewModel).RescueDataContext.LoadData();
 
             //set google tracker
             SetPluginScreen(Plugin.RescueScreenName);

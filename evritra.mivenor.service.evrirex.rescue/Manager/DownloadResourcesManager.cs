@@ -73,7 +73,7 @@ namespace evritra.mivenor.service.evrirex.rescue.Manager
         /// <summary>
         /// True when every file of these addresses is downloaded.
         /// </summary>
-        public bool ResourceReadly(List<string> urls)
+        public bool ResourceReady(List<string> urls)
         {
             return urls.All(url => GlobalFun.Exists(FlashContext.SingleInstance.DownloadManager.DownloadService.GetFilePath(url)));
         }

@@ -45,12 +45,11 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         {
             // This is the last step. Its container stays collapsed until Show finds a ROM
             // resource.
-            this.NextStepIconVisiblity = Visibility.Hidden;
+            this.NextStepIconVisibility = Visibility.Hidden;
             this.TipsTitle = string.Empty;
             this.IsLastStep = true;
-            this.RootContainerVisiblity = Visibility.Collapsed;
+            this.RootContainerVisibility = Visibility.Collapsed;
 
-            ImageBrush imagebrush = new ImageBrush((RescueComponentResources.SingleInstance.GetResource("vectorRomDownloadButton") as ImageSource)) { Stretch = Stretch.None };
             this.DownloadButtonViewModel = new DownloadButtonViewModel()
             {
                 ClickCommand = new ReplayCommand(DownloadButtonClickCommandHandler),
@@ -61,7 +60,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 BottomMouseOverBackgroundBrush = new ImageBrush(ComponentResources.SingleInstance.GetResource("drawingImage_downloadBottomMouseOver") as ImageSource) { Stretch = Stretch.None },
                 BottomDisabledBackgroundBrush = new ImageBrush(ComponentResources.SingleInstance.GetResource("drawingImage_downloadDisableBottomNormal") as ImageSource) { Stretch = Stretch.None }
             };
-            this.DownloadCommand = new RelayCommand(DownloadCommandHanlder);
+            this.DownloadCommand = new RelayCommand(DownloadCommandHandler);
             // The download manager reports every download in the process, so the handler filters
             // by URL. The subscription is never removed, so each extra call to Initialize adds
             // another handler.
@@ -153,21 +152,21 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             }
         }
 
-        bool _IsReadly = false;
+        bool _IsReady = false;
 
-        public bool IsReadly {
+        public bool IsReady {
             get {
-                return _IsReadly;
+                return _IsReady;
             }
             set {
-                if (_IsReadly == value) {
+                if (_IsReady == value) {
                     return;
                 }
-                _IsReadly = value;
-                OnPropertyChanged("IsReadly");
+                _IsReady = value;
+                OnPropertyChanged("IsReady");
             }
         }
-        private void DownloadButtonClickCommandHandler(object prameter)
+        private void DownloadButtonClickCommandHandler(object parameter)
         {
             if (this.Resources == null)
             {
@@ -266,13 +265,13 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             Task.Factory.StartNew(() =>
             {
                 try {
-                    // IsReadly is false during the check. The finally block sets it back to true
+                    // IsReady is false during the check. The finally block sets it back to true
                     // even if the check throws.
-                    this.SetIsReadly(false);
-                    bool readly = DownloadResourcesManager.SingleInstance.ResourceReadly(
+                    this.SetIsReady(false);
+                    bool ready = DownloadResourcesManager.SingleInstance.ResourceReady(
                         this.FoundAllFiles().Select(n => { return n.URI; }).ToList());
                     HostProxy.SingleInstance.CurrentDispatcher.Invoke(new Action(() => {
-                        if (readly && Resources.RomResource != null) {
+                        if (ready && Resources.RomResource != null) {
                             SetToDownloadSuccess();
                             this.OnConditionMatched(this, new ConditionMatchedEventArgs(Resources));
                         }
@@ -283,16 +282,16 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     }));
                 }
                 finally {
-                    this.SetIsReadly(true);
+                    this.SetIsReady(true);
                 }
             });
             // The icon is set at once and does not wait for the readiness check.
             SetDeviceIcon();
         }
-        private void SetIsReadly(bool readly)
+        private void SetIsReady(bool ready)
         {
             HostProxy.SingleInstance.CurrentDispatcher.Invoke(new Action(() => {
-                this.IsReadly = readly;
+                this.IsReady = ready;
             }));
         }
 
@@ -381,10 +380,10 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             this.TargetImageName = string.Empty;
             this.TargetImageSize = string.Empty;
             Resources = null;
-            SetToDownloadNoStar();
+            SetToDownloadNoStart();
         }
 
-        private void SetToDownloadNoStar()
+        private void SetToDownloadNoStart()
         {
             this.DownloadButtonViewModel.IsDownloading = false;
             this.DownloadButtonViewModel.IsEnabled = false;
@@ -431,11 +430,11 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         {
             if (Resources != null && Resources.RomResource != null)
             {
-                this.RootContainerVisiblity = Visibility.Visible;
+                this.RootContainerVisibility = Visibility.Visible;
             }
             else
             {
-                this.RootContainerVisiblity = Visibility.Collapsed;
+                this.RootContainerVisibility = Visibility.Collapsed;
             }
         }
         /// <summary>
@@ -445,14 +444,14 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         public override void Reset()
         {
             this.Resources = null;
-            this.RootContainerVisiblity = Visibility.Collapsed;
+            this.RootContainerVisibility = Visibility.Collapsed;
         }
 
         public RelayCommand DownloadCommand {
             get;
             private set;
         }
-        private void DownloadCommandHanlder()
+        private void DownloadCommandHandler()
         {
             this.DownloadButtonClickCommandHandler(null);
         }

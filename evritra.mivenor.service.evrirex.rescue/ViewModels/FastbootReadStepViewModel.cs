@@ -58,7 +58,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                         // A missing key leaves modelName null. It is still written to rescueInfo
                         // before the checks.
                         readInfo.TryGetValue("modelName", out modelName);
-                        ((MotoResourceRequestModel)SyncRescueFlashInfo.CurrentInfo.rescueInfo).ModelName = modelName;
+                        SyncRescueFlashInfo.CurrentInfo.rescueInfo.ModelName = modelName;
                         // Required parameters are checked first, then the model name. Either
                         // failure ends the step without raising the match.
                         if (!ModelParamsReadCheck())
@@ -87,7 +87,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                                 continue;
                             requestParams.AddParameter(pair.Key, pair.Value);
                         }
-                        Plugin.MainDispathcer.Invoke(new Action(() =>
+                        Plugin.MainDispatcher.Invoke(new Action(() =>
                         {
                             base.OnConditionMatched(this, new ConditionMatchedEventArgs(requestParams));
                         }));
@@ -108,7 +108,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                         // so the user has to pick the model again.
                         if (message.OverallResult == Result.Unknown || message.OverallResult == Result.Canceled)
                         {
-                            Plugin.MainDispathcer.Invoke(new Action(() =>
+                            Plugin.MainDispatcher.Invoke(new Action(() =>
                             {
                                 _ResourceMatchingStepViewModel.DeviceModelStepViewModel.ComboBoxSelectedValue = null;
                             }));
@@ -142,13 +142,13 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             string missParams = null;
             if (!SyncRescueFlashInfo.CurrentInfo.ModelFastbootParamsReadCheck(out missParams, _platform))
             {
-                string msg = StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_PARAMS_INCOMPLETE;
+                string msg = StaticResourceContent.SingleInstance.RESCUE_FASTBOOT_PARAMS_INCOMPLETE;
                 if (missParams != null)
                 {
                     msg = string.Format("The device missed [{0}]. Please contact after-sales service to rewrite.", missParams);
                 }
                 Messagebox.Instance.MessageBoxOneButton(string.Empty, msg, "OK", null);
-                Plugin.MainDispathcer.Invoke(new Action(() =>
+                Plugin.MainDispatcher.Invoke(new Action(() =>
                 {
                     _ResourceMatchingStepViewModel.DeviceModelStepViewModel.Reset();
                     m_mainViewModel.ResetToNoStart();
@@ -176,7 +176,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 // A result of 1 applies the detected model to both combo boxes. Any other result
                 // clears the model selection.
                 if (Messagebox.Instance.MessageBoxOneButton(string.Empty,
-                    string.Format(LangTranslation.Translate(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_DEVICE_CONFIRM), modelname),
+                    string.Format(LangTranslation.Translate(StaticResourceContent.SingleInstance.RESCUE_FASTBOOT_DEVICE_CONFIRM), modelname),
                     "Apply detected info.", null) == 1)
                 {
                     _ResourceMatchingStepViewModel.ProductStepViewModel.ResetMarketNameComboBoxValue(modelname);
@@ -185,7 +185,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 }
                 else
                 {
-                    Plugin.MainDispathcer.Invoke(new Action(() =>
+                    Plugin.MainDispatcher.Invoke(new Action(() =>
                     {
                         _ResourceMatchingStepViewModel.DeviceModelStepViewModel.ComboBoxSelectedValue = null;
                     }));

@@ -29,7 +29,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         #endregion
 
         #region View Model Methods
-        public UpdateMainViewModel ResuceDataContext
+        public UpdateMainViewModel RescueDataContext
         {
             get
             {

@@ -22,7 +22,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         protected override void LoadDatasAsyncTaskProcesser(params object[] parameter)
         {
             List<DeviceModelInfoModel> models = parameter[0] as List<DeviceModelInfoModel>;
-            Plugin.MainDispathcer.Invoke((Action)(() => Fill(models)));
+            Plugin.MainDispatcher.Invoke((Action)(() => Fill(models)));
         }
 
         public override void SelectionChangedCommandHandler(object data)
@@ -39,7 +39,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 return;
             }
             Content = item;
-            UpdateMainViewModel.ManualSeted = !settingDetected;
+            UpdateMainViewModel.ManualSet = !settingDetected;
             m_requestParams.AddParameter("modelName", ((DeviceModelInfoModel)item.Tag).ModelName);
             OnConditionMatched(this, new ConditionMatchedEventArgs(item));
         }
@@ -49,7 +49,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         /// </summary>
         public void ResetModelNameComboBoxValue(List<DeviceModelInfoModel> models, string modelName)
         {
-            Plugin.MainDispathcer.Invoke((Action)(() =>
+            Plugin.MainDispatcher.Invoke((Action)(() =>
             {
                 Fill(models);
                 settingDetected = true;

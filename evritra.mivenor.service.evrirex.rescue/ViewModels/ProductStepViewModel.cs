@@ -29,7 +29,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         protected override void LoadDatasAsyncTaskProcesser(params object[] parameter)
         {
             List<ListBoxItemViewModel> products = parameter[0] as List<ListBoxItemViewModel>;
-            Plugin.MainDispathcer.Invoke((Action)(() =>
+            Plugin.MainDispatcher.Invoke((Action)(() =>
             {
                 StepComboBoxItemSource.Clear();
                 products.ForEach(n => StepComboBoxItemSource.Add(n));
@@ -63,7 +63,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             ListBoxItemViewModel product = FindProduct(modelName);
             if (product != null)
             {
-                Plugin.MainDispathcer.Invoke((Action)(() => ComboBoxSelectedValue = product));
+                Plugin.MainDispatcher.Invoke((Action)(() => ComboBoxSelectedValue = product));
             }
         }
 

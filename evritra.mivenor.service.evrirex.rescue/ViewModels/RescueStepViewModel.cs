@@ -14,12 +14,12 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
     /// </summary>
     public class RescueStepViewModel : RescueViewModelBase, IDisposable
     {
-        private Visibility _nextStepIconVisiblity = Visibility.Visible;
+        private Visibility _nextStepIconVisibility = Visibility.Visible;
         private string _tipsTitle;
         private string _comboBoxWatermark;
         private object _tipsContent;
         private bool _isLastStep;
-        private Visibility _rootContainerVisiblity = Visibility.Collapsed;
+        private Visibility _rootContainerVisibility = Visibility.Collapsed;
         private object _content;
         private bool _isDataLoading;
         private bool _isEnabled = true;
@@ -46,13 +46,13 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
         public ICommand SelectionChangedCommand { get; private set; }
 
-        public Visibility NextStepIconVisiblity
+        public Visibility NextStepIconVisibility
         {
-            get { return _nextStepIconVisiblity; }
+            get { return _nextStepIconVisibility; }
             set
             {
-                _nextStepIconVisiblity = value;
-                OnPropertyChanged("NextStepIconVisiblity");
+                _nextStepIconVisibility = value;
+                OnPropertyChanged("NextStepIconVisibility");
             }
         }
 
@@ -96,13 +96,13 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             }
         }
 
-        public Visibility RootContainerVisiblity
+        public Visibility RootContainerVisibility
         {
-            get { return _rootContainerVisiblity; }
+            get { return _rootContainerVisibility; }
             set
             {
-                _rootContainerVisiblity = value;
-                OnPropertyChanged("RootContainerVisiblity");
+                _rootContainerVisibility = value;
+                OnPropertyChanged("RootContainerVisibility");
             }
         }
 
@@ -209,7 +209,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
         public virtual void Show()
         {
-            RootContainerVisiblity = Visibility.Visible;
+            RootContainerVisibility = Visibility.Visible;
         }
 
         public virtual void Dispose()

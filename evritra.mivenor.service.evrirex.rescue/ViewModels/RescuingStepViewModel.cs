@@ -37,8 +37,8 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         private RescueStatus _rescueStatus;
         private double _progressBarValue;
         private bool _isEnabled;
-        private Visibility _comboboxVisiblity = Visibility.Hidden;
-        private Visibility _progressBarVibility = Visibility.Hidden;
+        private Visibility _comboboxVisibility = Visibility.Hidden;
+        private Visibility _progressBarVisibility = Visibility.Hidden;
         private bool _goUpdateButtonIsEnabled = true;
         private bool _RescueFinished;
         /// <summary>
@@ -67,11 +67,11 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         public void Initialize(ResourceMatchingStepHostViewModel hostStep)
         {
             this._hostStep = hostStep;
-            this.NextStepIconVisiblity = Visibility.Hidden;
+            this.NextStepIconVisibility = Visibility.Hidden;
             this.TipsTitle = string.Empty;
             this.IsLastStep = true;
-            this.RootContainerVisiblity = Visibility.Collapsed;
-            ProgressBarVibility = Visibility.Hidden;
+            this.RootContainerVisibility = Visibility.Collapsed;
+            ProgressBarVisibility = Visibility.Hidden;
 
             // The button starts disabled. It is only enabled once a status of ReadyToApply,
             // Success or a failure is applied.
@@ -104,13 +104,13 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             }
         }
 
-        public Visibility ComboboxVisiblity
+        public Visibility ComboboxVisibility
         {
-            get { return _comboboxVisiblity; }
+            get { return _comboboxVisibility; }
             set
             {
-                _comboboxVisiblity = value;
-                base.OnPropertyChanged("ComboboxVisiblity");
+                _comboboxVisibility = value;
+                base.OnPropertyChanged("ComboboxVisibility");
             }
         }
 
@@ -123,8 +123,8 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         {
             // The click action depends only on Tag, which SetRescueStatus writes. These literals
             // must stay in step with the Tag values set there.
-            var _tag = this.RescueButtonViewModel.Tag.ToString();
-            if (_tag == "Rescue")
+            var tag = this.RescueButtonViewModel.Tag.ToString();
+            if (tag == "Rescue")
             {
                 if (!PreconditionCheck())
                 {
@@ -134,7 +134,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             // Teardown after a finished or failed run. Removing a freshly built delegate works
             // because delegate equality compares target and method. Handlers are detached before
             // the queue monitor stops.
-            if (_tag == "Finish" || _tag == "Fail")
+            if (tag == "Finish" || tag == "Fail")
             {
                 m_mainViewModel.RescueTipsVisibility = false;
                 MessageQueue.Instance.OnQueueChanged -= new EventHandler<Object>(_MessageQueue_OnQueueChanged);
@@ -246,7 +246,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 {
                     // On a mismatch the run is always aborted, whichever button the user picks.
                     // _Quit stops Do from later reporting the Rescue step as a failure.
-                    var ret = Messagebox.Instance.MessageBoxOneButton(string.Empty, string.Format(LangTranslation.Translate(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_DEVICE_CONFIRM), curModelName), "Apply detected info.");
+                    var ret = Messagebox.Instance.MessageBoxOneButton(string.Empty, string.Format(LangTranslation.Translate(StaticResourceContent.SingleInstance.RESCUE_FASTBOOT_DEVICE_CONFIRM), curModelName), "Apply detected info.");
 
                     _Quit = true;
                     MessageQueue.Instance.OnQueueChanged -= new EventHandler<Object>(_MessageQueue_OnQueueChanged);
@@ -272,7 +272,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     }
                     else
                     {
-                        Plugin.MainDispathcer.Invoke(new Action(() =>
+                        Plugin.MainDispatcher.Invoke(new Action(() =>
                         {
                             _hostStep.DeviceModelStepViewModel.ComboBoxSelectedValue = null;
                         }));
@@ -288,7 +288,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         /// </summary>
         void _MessageQueue_OnQueueChanged(object sender, object e)
         {
-            Plugin.MainDispathcer.Invoke(new Action(() =>
+            Plugin.MainDispatcher.Invoke(new Action(() =>
             {
                 if (e != null)
                 {
@@ -342,22 +342,22 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     this.RescueButtonViewModel.IsEnabled = false;
                     this.RescueButtonViewModel.Content = "Rescue";
                     this.RescueButtonViewModel.Tag = "Rescue";
-                    this.ProgressBarVibility = Visibility.Hidden;
+                    this.ProgressBarVisibility = Visibility.Hidden;
                     ProgressBarValue = 0;
                     // Through GoUpdateButtonIsEnabled this also unlocks the product and model
                     // pickers. Every status except LabelNoStart and ReadyToApply locks them.
                     this.GoUpdateButtonIsEnabled = true;
                     m_mainViewModel.TipsInfo = string.Empty;
-                    this.ComboboxVisiblity = Visibility.Collapsed;
+                    this.ComboboxVisibility = Visibility.Collapsed;
                     break;
                 case RescueStatus.ReadyToApply:
                     this.RescueButtonViewModel.IsEnabled = true;
                     this.RescueButtonViewModel.Content = "Rescue";
                     this.RescueButtonViewModel.Tag = "Rescue";
-                    this.ProgressBarVibility = Visibility.Hidden;
+                    this.ProgressBarVisibility = Visibility.Hidden;
                     ProgressBarValue = 0;
                     this.GoUpdateButtonIsEnabled = true;
-                    this.ComboboxVisiblity = Visibility.Collapsed;
+                    this.ComboboxVisibility = Visibility.Collapsed;
                     m_mainViewModel.TipsInfo = string.Empty;
                     RescueButtonViewModel.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#2986ff"));
                     RescueButtonViewModel.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
@@ -366,30 +366,30 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     this.RescueButtonViewModel.IsEnabled = false;
                     this.RescueButtonViewModel.Content = "Rescuing...";
                     this.RescueButtonViewModel.Tag = "Rescuing...";
-                    this.ProgressBarVibility = Visibility.Visible;
+                    this.ProgressBarVisibility = Visibility.Visible;
                     this.IsEnabled = true;
                     this.GoUpdateButtonIsEnabled = false;
-                    this.ComboboxVisiblity = Visibility.Visible;
+                    this.ComboboxVisibility = Visibility.Visible;
                     break;
                 case RescueStatus.Success:
                     this.RescueButtonViewModel.IsEnabled = true;
                     this.RescueButtonViewModel.Content = "Finish";
                     this.RescueButtonViewModel.Tag = "Finish";
-                    this.ProgressBarVibility = Visibility.Visible;
+                    this.ProgressBarVisibility = Visibility.Visible;
                     this.IsEnabled = true;
                     this.GoUpdateButtonIsEnabled = false;
                     m_mainViewModel.TipsInfo = string.Empty;
-                    this.ComboboxVisiblity = Visibility.Visible;
+                    this.ComboboxVisibility = Visibility.Visible;
                     RescueButtonViewModel.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
                     break;
                 case RescueStatus.Failed:
                     this.RescueButtonViewModel.IsEnabled = true;
                     this.RescueButtonViewModel.Content = "Fail";
                     this.RescueButtonViewModel.Tag = "Fail";
-                    this.ProgressBarVibility = Visibility.Visible;
+                    this.ProgressBarVisibility = Visibility.Visible;
                     this.IsEnabled = false;
                     this.GoUpdateButtonIsEnabled = false;
-                    this.ComboboxVisiblity = Visibility.Visible;
+                    this.ComboboxVisibility = Visibility.Visible;
                     m_mainViewModel.TipsInfo = string.Empty;
                     RescueButtonViewModel.Background = new SolidColorBrush(Colors.Red);
                     RescueButtonViewModel.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
@@ -399,26 +399,26 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     this.RescueButtonViewModel.IsEnabled = true;
                     this.RescueButtonViewModel.Content = "Fail";
                     this.RescueButtonViewModel.Tag = "Fail";
-                    this.ProgressBarVibility = Visibility.Visible;
+                    this.ProgressBarVisibility = Visibility.Visible;
                     this.IsEnabled = false;
                     this.GoUpdateButtonIsEnabled = false;
-                    this.ComboboxVisiblity = Visibility.Visible;
+                    this.ComboboxVisibility = Visibility.Visible;
                     m_mainViewModel.TipsInfo = string.Empty;
                     RescueButtonViewModel.Background = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#ffffff"));
                     break;
             }
         }
 
-        public Visibility ProgressBarVibility
+        public Visibility ProgressBarVisibility
         {
-            get { return _progressBarVibility; }
+            get { return _progressBarVisibility; }
             set {
-                if (_progressBarVibility == value)
+                if (_progressBarVisibility == value)
                 {
                     return;
                 }
-                _progressBarVibility = value;
-                base.OnPropertyChanged("ProgressBarVibility");
+                _progressBarVisibility = value;
+                base.OnPropertyChanged("ProgressBarVisibility");
             }
         }
         public double ProgressBarValue
@@ -565,7 +565,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                         MessageHandlerHelper.Instance.Remove(this);
 
                         DataCollection(false);
-                        Plugin.MainDispathcer.Invoke(new Action(() =>
+                        Plugin.MainDispatcher.Invoke(new Action(() =>
                         {
                             SetRescueStatus(RescueStatus.Failed);
                         }));
@@ -607,7 +607,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                         // The button still moves to Success when the country-code setting failed.
                         // Only the reported result carries that failure.
                         DataCollection(successFlag);
-                        Plugin.MainDispathcer.Invoke(new Action(() =>
+                        Plugin.MainDispatcher.Invoke(new Action(() =>
                         {
                             SetRescueStatus(RescueStatus.Success);
                         }));
@@ -644,7 +644,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             SyncRescueFlashInfo.CurrentInfo.rescueInfo.RescueResult = success;
             SyncRescueFlashInfo.CurrentInfo.rescueInfo.RescueTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
             SyncRescueFlashInfo.CurrentInfo.rescueInfo.category = m_mainViewModel.ResourceMatchingStepViewModel.BaseResourceParams.GetParameter("category");
-            SyncRescueFlashInfo.CurrentInfo.rescueInfo.automatched = UpdateMainViewModel.ManualSeted;
+            SyncRescueFlashInfo.CurrentInfo.rescueInfo.automatched = UpdateMainViewModel.ManualSet;
             if (!success)
             {
                 //获取回退收集的日志

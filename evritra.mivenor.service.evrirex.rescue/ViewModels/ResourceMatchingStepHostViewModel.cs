@@ -49,7 +49,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         private void ProductStepViewModel_ConditionUnmatched(object sender, EventArgs e)
         {
             Reset();
-            Plugin.MainDispathcer.Invoke((Action)(() =>
+            Plugin.MainDispatcher.Invoke((Action)(() =>
             {
                 DeviceModelStepViewModel.Reset();
 
@@ -65,7 +65,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             string cacheKey = (category + brandValue).ToLowerInvariant().GetHashCode().ToString();
             ListBoxItemViewModel firstItem = (Cache[cacheKey] as List<ListBoxItemViewModel>)
                 .First(n => n.ItemText == product);
-            List<DeviceModelInfoModel> modelinfoList = (firstItem).Tag as List<DeviceModelInfoModel>;
+            List<DeviceModelInfoModel> modelinfoList = firstItem.Tag as List<DeviceModelInfoModel>;
             DeviceModelStepViewModel.LoadDatasAsync(new object[] { modelinfoList });
         }
 
@@ -75,24 +75,24 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             string[] lineups = parameter[0].ToString().Split(new char[] { '-' });
             string category = lineups[2];
             string brandValue = lineups[1];
-            string productComboxMarkwaterString = string.Empty;
-            string modelNameComboxMarkwaterString = string.Empty;
+            string productComboBoxWatermarkString = string.Empty;
+            string modelNameComboBoxWatermarkString = string.Empty;
             if ("Phone".Equals(category) && "Motorola".Equals(brandValue))
             {
-                productComboxMarkwaterString = "Model name";
-                modelNameComboxMarkwaterString = "Model number (SKU)";
+                productComboBoxWatermarkString = "Model name";
+                modelNameComboBoxWatermarkString = "Model number (SKU)";
             }
             else
             {
-                productComboxMarkwaterString = "Product name";
-                modelNameComboxMarkwaterString = "Model name";
+                productComboBoxWatermarkString = "Product name";
+                modelNameComboBoxWatermarkString = "Model name";
             }
-            Plugin.MainDispathcer.Invoke((Action)(() =>
+            Plugin.MainDispatcher.Invoke((Action)(() =>
             {
                 this.ProductStepViewModel.Reset();
-                ProductStepViewModel.ComboBoxWatermark = productComboxMarkwaterString;
+                ProductStepViewModel.ComboBoxWatermark = productComboBoxWatermarkString;
                 DeviceModelStepViewModel.Reset();
-                DeviceModelStepViewModel.ComboBoxWatermark = modelNameComboxMarkwaterString;
+                DeviceModelStepViewModel.ComboBoxWatermark = modelNameComboBoxWatermarkString;
 
             }));
             BaseResourceParams.AddParameter("brandValue", brandValue);
@@ -160,7 +160,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
         public ObservableCollection<ResourceMatchingStepViewModel> ResourceConditionSteps { get; set; }
 
-        public string _PlatForm { get; set; }
+        public string PlatForm { get; set; }
 
         #endregion
 
@@ -170,13 +170,13 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         {
             var deviceModel = (e.Content as ListBoxItemViewModel).Tag as DeviceModelInfoModel;
             base.IsDataLoading = true;
-            _PlatForm = deviceModel.PlatForm;
+            PlatForm = deviceModel.PlatForm;
             DriverType driverType = DriverType.RND;
             if (deviceModel.ReadSupport)
             {
                 driverType = DriverType.FASTBOOT;
             }
-            else if ("MTK".Equals(this._PlatForm, StringComparison.CurrentCultureIgnoreCase))
+            else if ("MTK".Equals(this.PlatForm, StringComparison.CurrentCultureIgnoreCase))
             {
                 driverType = DriverType.MTK;
             }
@@ -259,10 +259,10 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
         private void FastbootReadStepViewModel_ConditionUnmatched(object sender, EventArgs e)
         {
-            var key = Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_CONDITION_UNMATCHED, string.Empty, ButtonStyle.One, new string[] { "OK" }, string.Empty, false);
+            var key = Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESCUE_FASTBOOT_CONDITION_UNMATCHED, string.Empty, ButtonStyle.One, new string[] { "OK" }, string.Empty, false);
             if (key == 1)
             {
-                Plugin.MainDispathcer.Invoke((Action)(() =>
+                Plugin.MainDispatcher.Invoke((Action)(() =>
                 {
                     DeviceModelStepViewModel.Reset();
                 }));
@@ -272,10 +272,10 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         private void FastbootReadStepViewModel_ConditionMatched(object sender, ConditionMatchedEventArgs e)
         {
             var requestParams = ResourceParams;
-            var rescueResoueceResponse = ResourceManager.SingleInstance.GetRescueResources(requestParams);
-            if (rescueResoueceResponse != null && rescueResoueceResponse.RomResource != null)
+            var rescueResourceResponse = ResourceManager.SingleInstance.GetRescueResources(requestParams);
+            if (rescueResourceResponse != null && rescueResourceResponse.RomResource != null)
             {
-                OnConditionMatched(this, new ConditionMatchedEventArgs(rescueResoueceResponse));
+                OnConditionMatched(this, new ConditionMatchedEventArgs(rescueResourceResponse));
                 return;
             }
             GetResourceConfigFailedTips();
@@ -284,34 +284,34 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         private void ReadNotSupportResourcesMatching()
         {
             var requestParams = ResourceParams;
-            var rescueResoueceResponse = this.LoadRescueResources(requestParams);
-            if (rescueResoueceResponse != null)
+            var rescueResourceResponse = this.LoadRescueResources(requestParams);
+            if (rescueResourceResponse != null)
             {
-                if (rescueResoueceResponse.ParamProperty == null && rescueResoueceResponse.ParamValues == null)
+                if (rescueResourceResponse.ParamProperty == null && rescueResourceResponse.ParamValues == null)
                 {
-                    if (rescueResoueceResponse.RomResource == null)
+                    if (rescueResourceResponse.RomResource == null)
                     {
                         GetResourceConfigFailedTips();
                         return;
                     }
                     else
                     {
-                        SyncRescueFlashInfo.CurrentInfo.GetRescueFlashInfo(requestParams, rescueResoueceResponse);
+                        SyncRescueFlashInfo.CurrentInfo.GetRescueFlashInfo(requestParams, rescueResourceResponse);
                     }
-                    OnConditionMatched(this, new ConditionMatchedEventArgs(rescueResoueceResponse));
+                    OnConditionMatched(this, new ConditionMatchedEventArgs(rescueResourceResponse));
 
                 }
                 else
                 {
-                    string propertyDescription = rescueResoueceResponse.ParamProperty != null ?
-                        rescueResoueceResponse.ParamProperty.PropertyName : string.Empty;
+                    string propertyDescription = rescueResourceResponse.ParamProperty != null ?
+                        rescueResourceResponse.ParamProperty.PropertyName : string.Empty;
 
                     ResourceMatchingStepViewModel stepViewModel =
-                        ResourceMatchingStepViewModelFactory.Create(rescueResoueceResponse.ParamProperty?.PropertyValue, propertyDescription);
+                        ResourceMatchingStepViewModelFactory.Create(rescueResourceResponse.ParamProperty?.PropertyValue, propertyDescription);
                     ResourceConditionSteps.Add(stepViewModel);
                     stepViewModel.Tag = ResourceParams;
-                    stepViewModel.LoadDatasAsync(new object[] { rescueResoueceResponse.ParamValues,
-                            rescueResoueceResponse.ParamProperty?.PropertyValue });
+                    stepViewModel.LoadDatasAsync(new object[] { rescueResourceResponse.ParamValues,
+                            rescueResourceResponse.ParamProperty?.PropertyValue });
                     stepViewModel.ConditionMatched += StepConditionMatchedHandler;
                     stepViewModel.ConditionUnmatched += StepConditionUnmatchedHandler;
                     stepViewModel.Show();
@@ -327,25 +327,25 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         private ResourceResponseModel LoadRescueResources(ResourceRequestModel requestParams)
         {
             string checkCode = (BaseResourceParams.RequestParams.ToLowerInvariant() + requestParams.RequestParams).GetHashCode().ToString();
-            ResourceResponseModel rescueResoueceResponse = null;
+            ResourceResponseModel rescueResourceResponse = null;
             if (!Cache.ContainsKey(checkCode))
             {
-                rescueResoueceResponse = ResourceManager.SingleInstance.GetRescueResources(requestParams);
-                if (rescueResoueceResponse != null)
+                rescueResourceResponse = ResourceManager.SingleInstance.GetRescueResources(requestParams);
+                if (rescueResourceResponse != null)
                 {
-                    Cache.Add(checkCode, rescueResoueceResponse);
+                    Cache.Add(checkCode, rescueResourceResponse);
                 }
             }
             else
             {
-                rescueResoueceResponse = Cache[checkCode] as ResourceResponseModel;
+                rescueResourceResponse = Cache[checkCode] as ResourceResponseModel;
             }
-            return rescueResoueceResponse;
+            return rescueResourceResponse;
         }
 
         private void GetResourceConfigFailedTips()
         {
-            Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESUCE_FASTBOOT_CONDITION_UNMATCHED, string.Empty, ButtonStyle.One, new string[] { "OK" }, string.Empty, false);
+            Messagebox.Instance.MessageBox(StaticResourceContent.SingleInstance.RESCUE_FASTBOOT_CONDITION_UNMATCHED, string.Empty, ButtonStyle.One, new string[] { "OK" }, string.Empty, false);
             m_mainViewModel.ResetToNoStart();
         }
         #endregion
@@ -359,7 +359,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             this.FastbootReadStepViewModel.Tag = ResourceParams;
             this.FastbootReadStepViewModel.ConditionMatched += FastbootReadStepViewModel_ConditionMatched;
             this.FastbootReadStepViewModel.ConditionUnmatched += FastbootReadStepViewModel_ConditionUnmatched;
-            this.FastbootReadStepViewModel.Run(recipe, _PlatForm);
+            this.FastbootReadStepViewModel.Run(recipe, PlatForm);
         }
 
         public override void Reset()

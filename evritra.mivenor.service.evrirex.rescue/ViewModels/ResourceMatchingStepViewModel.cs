@@ -26,7 +26,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
         public void Initialize(string txtTips, object popTips, string stepName, string textBoxemptyTips, string parameterKey)
         {
-            NextStepIconVisiblity = Visibility.Hidden;
+            NextStepIconVisibility = Visibility.Hidden;
             TipsTitle = string.Empty;
             if (RescueFlashContext.SingleInstance.LanguageService.IsNeedTranslate())
             {
@@ -39,7 +39,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             
             TipsContent = null;
             IsLastStep = true;
-            RootContainerVisiblity = Visibility.Collapsed;
+            RootContainerVisibility = Visibility.Collapsed;
             ParameterKey = parameterKey;
         }
 
@@ -69,7 +69,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
             {
                 listBoxItems.Add(new ListBoxItemViewModel() { ItemText = item, Tag = item });
             }
-            Plugin.MainDispathcer.Invoke((Action)(() =>
+            Plugin.MainDispatcher.Invoke((Action)(() =>
             {
                 listBoxItems.OrderBy(n => n.ItemText).ToList().ForEach(n =>
                 {

@@ -35,7 +35,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         /// <summary>
         /// True when the user chose the model, false when it was taken from the phone.
         /// </summary>
-        public static bool ManualSeted { get; set; }
+        public static bool ManualSet { get; set; }
 
         /// <summary>
         /// The brands of the rescue catalogue; Tag is "x-brand-category", as the matching step
@@ -119,7 +119,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                     LogHelper.LogInstance.Info("The rescue catalogue gave no brands");
                     return;
                 }
-                Plugin.MainDispathcer.Invoke((Action)(() =>
+                Plugin.MainDispatcher.Invoke((Action)(() =>
                 {
                     Brands.Clear();
                     foreach (JToken category in categories)
