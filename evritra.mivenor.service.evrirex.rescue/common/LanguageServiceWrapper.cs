@@ -4,27 +4,27 @@ namespace evritra.mivenor.service.evrirex.rescue.common
 {
     public class LanguageServiceWrapper : ILanguage
     {
-        ILanguage lanuageSerivce;
+        ILanguage languageService;
         /// <summary>
         /// The other members forward to this service and throw if it is null.
         /// </summary>
-        public LanguageServiceWrapper(ILanguage lanuage)
+        public LanguageServiceWrapper(ILanguage language)
         {
-            lanuageSerivce = lanuage;
+            languageService = language;
         }
         public string GetCurrentLanguage()
         {
-            return lanuageSerivce.GetCurrentLanguage();
+            return languageService.GetCurrentLanguage();
         }
 
         public string GetLanguageRootDir()
         {
-            return lanuageSerivce.GetLanguageRootDir();
+            return languageService.GetLanguageRootDir();
         }
 
         public bool IsNeedTranslate()
         {
-            return lanuageSerivce.IsNeedTranslate();
+            return languageService.IsNeedTranslate();
         }
 
         /// <summary>
