@@ -42,8 +42,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ServiceProxy
         public object GetCategoryBrands()
         {
             string url = Configurations.GetConfig("webservice_rescue_categorybrand");
-            var res = Do(parameter => Work(parameter, url),null);
-            return res;
+            return Do(parameter => Work(parameter, url),null);
         }
 
        
