@@ -6,9 +6,9 @@
 //-* [Function List]
 //-*      DownloadAPK()
 //-*      Run()
-//-*      CreateDownlaodAPKInfoInstance()
+//-*      CreateDownloadAPKInfoInstance()
 //-*      DownloadManager_DownloadStatusChanged()
-//-*      HandleDownlaodSuccessStatus()
+//-*      HandleDownloadSuccessStatus()
 //-*      DownloadFinishedCheck()
 //-*
 //-
@@ -35,7 +35,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         /// </summary>
         volatile bool haveHandleDownloadFinished = false;
         Guid InstanceID = Guid.Empty;
-        static readonly object m_donwloadControllersLock = new object();
+        static readonly object m_downloadControllersLock = new object();
 
         /// <summary>
         /// Map for task and download task.
@@ -93,7 +93,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                         OutPut("FlashFailed", new FlashFailMessage() { FailedType = FailedType.APKDownloadFailed });
                         return ExecutionResult.Fail;
                     }
-                    DownloadInfo downloadItem = CreateDownlaodAPKInfoInstance(apkInfo);
+                    DownloadInfo downloadItem = CreateDownloadAPKInfoInstance(apkInfo);
                     // A null value marks a queued item with no reported status yet; it counts as
                     // unfinished.
                     taskMapping[downloadItem] = null;
@@ -131,7 +131,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             LogHelper.LogInstance.Debug("Flash failed,Flash canceled");
         }
 
-        private DownloadInfo CreateDownlaodAPKInfoInstance(FlashAPKInfo apkInfo)
+        private DownloadInfo CreateDownloadAPKInfoInstance(FlashAPKInfo apkInfo)
         {
             return new DownloadInfo()
             {
@@ -173,7 +173,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     DownloadFinishedCheck();
                     break;
                 case DownloadStatus.Success:
-                    HandleDownlaodSuccessStatus();
+                    HandleDownloadSuccessStatus();
                     break;
                 case DownloadStatus.FileError:
                     DownloadFinishedCheck();
@@ -192,7 +192,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         /// <summary>
         /// Handles the status of the downlaod success.
         /// </summary>
-        private void HandleDownlaodSuccessStatus()
+        private void HandleDownloadSuccessStatus()
         {
             DownloadFinishedCheck();
         }

@@ -18,7 +18,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
     public class DownloadResources : StepBase
     {
         /// <summary>
-        /// One entry per download URL. DownlaodResult holds the latest status event for that URL
+        /// One entry per download URL. DownloadResult holds the latest status event for that URL
         /// and stays null until the first event arrives.
         /// </summary>
         private class DownloadTaskItem
@@ -38,7 +38,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 }
             }
             public DownloadInfo DownloadParams { get; set; }
-            public RemoteDownloadStatusEventArgs DownlaodResult { get; set; }
+            public RemoteDownloadStatusEventArgs DownloadResult { get; set; }
         }
        
         volatile bool haveHandleDownloadFinished = false;
@@ -46,7 +46,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         /// This lock is static, so status events for every instance of this step are handled one at
         /// a time.
         /// </summary>
-        private static readonly object m_donwloadControllersLock = new object();
+        private static readonly object m_downloadControllersLock = new object();
         Guid InstanceID = Guid.Empty;
         public DownloadResources()
             : base()
@@ -129,11 +129,11 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     OutPut("FlashFailed", new FlashFailMessage() { FailedType = FailedType.APKDownloadFailed });
                     return ExecutionResult.Fail;
                 }
-                DownloadInfo downloadInfo = CreateDownlaodAPKInfoInstance(apkItem);
+                DownloadInfo downloadInfo = CreateDownloadAPKInfoInstance(apkItem);
                 DownloadTaskItem taskItem = new DownloadTaskItem();
                 taskItem.DownloadParams = downloadInfo;
                 taskItem.IsMainTask = false;
-                taskItem.DownlaodResult = null;
+                taskItem.DownloadResult = null;
                 taskMapping[taskItem.DownloadURL] = taskItem;
             }
             return ExecutionResult.Success;
@@ -144,7 +144,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             downloadInfo.ShowInUI = true;
             DownloadTaskItem taskItem = new DownloadTaskItem();
             taskItem.DownloadParams = downloadInfo;
-            taskItem.DownlaodResult = null;
+            taskItem.DownloadResult = null;
             taskItem.IsMainTask = true;
             taskMapping[taskItem.DownloadURL] = taskItem;
             return ExecutionResult.Success;
@@ -167,7 +167,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             LogHelper.LogInstance.Debug("Flash failed,Flash canceled");
         }
 
-        private DownloadInfo CreateDownlaodAPKInfoInstance(FlashAPKInfo apkInfo)
+        private DownloadInfo CreateDownloadAPKInfoInstance(FlashAPKInfo apkInfo)
         {
             return new DownloadInfo()
             {
@@ -204,19 +204,19 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         /// <param name="e"></param>
         void DownloadManager_DownloadStatusChanged(object sender, RemoteDownloadStatusEventArgs e)
         {
-            lock (m_donwloadControllersLock)
+            lock (m_downloadControllersLock)
             {
                 // Ignores events after disposal or a cancel, events for URLs this step did not
                 // queue, and events that arrive while no device is connected or the connected
                 // model differs from Args.
                 if (this.IsDisposed || this.IsCancel || !taskMapping.ContainsKey(e.FileUrl) ||
-                    ApplcationClass.Instance.FlashOperateCommand.CurrentDevice == null ||
-                    ApplcationClass.Instance.FlashOperateCommand.CurrentDevice.Device == null ||
-                    Args != ApplcationClass.Instance.FlashOperateCommand.CurrentDevice.Device.ModelName)
+                    ApplicationClass.Instance.FlashOperateCommand.CurrentDevice == null ||
+                    ApplicationClass.Instance.FlashOperateCommand.CurrentDevice.Device == null ||
+                    Args != ApplicationClass.Instance.FlashOperateCommand.CurrentDevice.Device.ModelName)
                     return;
                 // The event is stored before the switch so that the counts in the handlers include
                 // it.
-                taskMapping[e.FileUrl].DownlaodResult = e;
+                taskMapping[e.FileUrl].DownloadResult = e;
                 switch (e.Status)
                 {
                     case DownloadStatus.Downloading:
@@ -230,7 +230,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     case DownloadStatus.VerifyCompleted:
                     case DownloadStatus.Finished:
                     case DownloadStatus.AlreadyFinished:
-                        HandleDownlaodSuccessStatus();
+                        HandleDownloadSuccessStatus();
                         break;
 
                     case DownloadStatus.VerifyFailed:
@@ -260,14 +260,14 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             }
         }
 
-        private void HandleDownlaodSuccessStatus()
+        private void HandleDownloadSuccessStatus()
         {
             // Example: with 1 ROM and 2 APKs, totalCount is 3, and the workflow resumes once all 3
             // report Completed, Verifying or VerifyCompleted.
             int successTaskCount = this.taskMapping.Where(
-                (m) => (m.Value.DownlaodResult != null &&
-                (m.Value.DownlaodResult.Status == DownloadStatus.Completed || m.Value.DownlaodResult.Status == DownloadStatus.Verifying || m.Value.DownlaodResult.Status == DownloadStatus.VerifyCompleted
-                || m.Value.DownlaodResult.Status == DownloadStatus.Finished || m.Value.DownlaodResult.Status == DownloadStatus.AlreadyFinished))
+                (m) => (m.Value.DownloadResult != null &&
+                (m.Value.DownloadResult.Status == DownloadStatus.Completed || m.Value.DownloadResult.Status == DownloadStatus.Verifying || m.Value.DownloadResult.Status == DownloadStatus.VerifyCompleted
+                || m.Value.DownloadResult.Status == DownloadStatus.Finished || m.Value.DownloadResult.Status == DownloadStatus.AlreadyFinished))
             ).Count();
             int totalCount = this.taskMapping.Count;
             if (successTaskCount == totalCount && !haveHandleDownloadFinished)//StartToFlash
@@ -324,9 +324,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 // Any recorded status other than Idle or Downloading counts as finished, including
                 // failures and pauses. A task with no event yet counts as unfinished.
                 int finishedCount = this.taskMapping.Where(
-                    (m) => (m.Value.DownlaodResult != null &&
-                    m.Value.DownlaodResult.Status != DownloadStatus.Idle &&
-                    m.Value.DownlaodResult.Status != DownloadStatus.Downloading)
+                    (m) => (m.Value.DownloadResult != null &&
+                    m.Value.DownloadResult.Status != DownloadStatus.Idle &&
+                    m.Value.DownloadResult.Status != DownloadStatus.Downloading)
                 ).Count();
                 int totalCount = this.taskMapping.Count;
 
@@ -344,9 +344,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     // A new delegate for the same target and method compares equal, so this
                     // removes the handler added in the constructor.
                     VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= new EventHandler<RemoteDownloadStatusEventArgs>(DownloadManager_DownloadStatusChanged);
-                    // Stricter than HandleDownlaodSuccessStatus because Verifying is not counted.
+                    // Stricter than HandleDownloadSuccessStatus because Verifying is not counted.
                     // Example: 2 Completed and 1 VerifyFailed out of 3 gives the partial branch.
-                    int downloadSuccessfulCount = this.taskMapping.Where((m) => m.Value.DownlaodResult.Status == DownloadStatus.Completed || m.Value.DownlaodResult.Status == DownloadStatus.VerifyCompleted).Count();
+                    int downloadSuccessfulCount = this.taskMapping.Where((m) => m.Value.DownloadResult.Status == DownloadStatus.Completed || m.Value.DownloadResult.Status == DownloadStatus.VerifyCompleted).Count();
                     if (downloadSuccessfulCount == totalCount)
                     {
                         this.CanCancel = true;
@@ -379,9 +379,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             // Runs without a lock. If Run has not filled the mapping, both counts are 0, so the
             // handler is removed.
             int finishedCount = this.taskMapping.Where(
-                    (m) => (m.Value.DownlaodResult != null &&
-                    m.Value.DownlaodResult.Status != DownloadStatus.Idle &&
-                    m.Value.DownlaodResult.Status != DownloadStatus.Downloading)
+                    (m) => (m.Value.DownloadResult != null &&
+                    m.Value.DownloadResult.Status != DownloadStatus.Idle &&
+                    m.Value.DownloadResult.Status != DownloadStatus.Downloading)
                 ).Count();
             int totalCount = this.taskMapping.Count;
             if (finishedCount == totalCount)

@@ -25,13 +25,13 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             // Resets progress to 0 so the view does not show a figure left from an earlier
             // download.
             DownloadPercentInfo info = new DownloadPercentInfo();
-            info.DownloadPrecent = 0;
+            info.DownloadPercent = 0;
             info.DownloadSpeed = string.Empty;
             OutPut("DownloadProgress", info);
 
             this.CanCancel = true;
 
-            // Holds the workflow while the file downloads; HandleDownlaodSuccessStatus resumes it.
+            // Holds the workflow while the file downloads; HandleDownloadSuccessStatus resumes it.
             this.WorkFlow.PauseNextStep();
 
             this.OutPut("DisplayCurrentView", new DisplayViewParams() { Params = null });
@@ -73,7 +73,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             switch (e.Status)
             {
                 case DownloadStatus.Success:
-                    this.HandleDownlaodSuccessStatus();
+                    this.HandleDownloadSuccessStatus();
                     break;
                 case DownloadStatus.MD5Failed:
                     this.CanCancel = true;
@@ -133,10 +133,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         /// <summary>
         /// Reports 100% before resuming the paused workflow.
         /// </summary>
-        private void HandleDownlaodSuccessStatus()
+        private void HandleDownloadSuccessStatus()
         {
             DownloadPercentInfo info = new DownloadPercentInfo();
-            info.DownloadPrecent = 100;
+            info.DownloadPercent = 100;
             info.DownloadSpeed = string.Empty;
             OutPut("DownloadProgress", info);
             lock (this)

@@ -9,7 +9,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
     /// <summary>
     /// Runs an update: it checks whether the files are downloaded, downloads them when they are
     /// not, then runs the flash job (install the app, start it, push the ROM, start the update).
-    /// Every message of the jobs goes on to the handlers; ApplcationClass.Flashing is true from
+    /// Every message of the jobs goes on to the handlers; ApplicationClass.Flashing is true from
     /// Run until the update fails or the runner is disposed: after a success the phone restarts
     /// into recovery and leaves adb while the result is still shown.
     /// </summary>
@@ -29,7 +29,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         public bool Load(Device.DeviceInfo device)
         {
             this.device = device;
-            IFlashWorkflow check = new ResourceReadlyCheckWorkflowLoader(device).Load();
+            IFlashWorkflow check = new ResourceReadyCheckWorkflowLoader(device).Load();
             if (check == null)
             {
                 return false;
@@ -45,7 +45,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
         public void Run()
         {
-            ApplcationClass.Flashing = true;
+            ApplicationClass.Flashing = true;
             current.Run();
             if (resourcesReady == true)
             {
@@ -76,7 +76,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             {
                 current.Cancel();
             }
-            ApplcationClass.Flashing = false;
+            ApplicationClass.Flashing = false;
         }
 
         public void Dispose()
@@ -87,7 +87,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 workflow.Dispose();
             }
             handlers.Clear();
-            ApplcationClass.Flashing = false;
+            ApplicationClass.Flashing = false;
         }
 
         public void Handle(Message msg)
@@ -105,7 +105,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     }
                     break;
                 case "FlashFailed":
-                    ApplcationClass.Flashing = false;
+                    ApplicationClass.Flashing = false;
                     break;
             }
         }

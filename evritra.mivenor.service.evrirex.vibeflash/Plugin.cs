@@ -25,14 +25,14 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             HostHelper.Instance = host;
             PluginStartupInfo plgInfo = host.GetService<PluginStartupInfo>("PluginStartupInfo");
             // Kept for CreateControl. If Init has not run, the frame receives an empty path.
-            this.abdPath = plgInfo.AdbPath;
+            this.adbPath = plgInfo.AdbPath;
             System.Diagnostics.Trace.WriteLine("Execute OnekeyFlash Construct");
         }
-        string abdPath = string.Empty;
+        string adbPath = string.Empty;
 
-        public Plugin(evritra.mivenor.service.evrirex.flash.common.FlashContext context, DeviceInfoModel conectDeviceInfo, GoogleAnalytics.Tracker tracker)
+        public Plugin(evritra.mivenor.service.evrirex.flash.common.FlashContext context, DeviceInfoModel connectDeviceInfo, GoogleAnalytics.Tracker tracker)
         {
-            _connectDeviceInfo = conectDeviceInfo;
+            _connectDeviceInfo = connectDeviceInfo;
             VibleFlashContext.Initialize(context);
             if (null == Plugin.Tracker)
             {
@@ -43,7 +43,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         public override FrameworkElement CreateControl()
         {
             LogHelper.LogInstance.Info("OnekeyFlash.Plugin.CreateControl(): Create OnekeyFlash FrameworkElement");
-            this.updateRomFrame = new UpdateRomFrame(abdPath, _connectDeviceInfo);
+            this.updateRomFrame = new UpdateRomFrame(adbPath, _connectDeviceInfo);
             return this.updateRomFrame;
         }
 

@@ -22,10 +22,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Adb
 
                 foreach (string Line in Results)
                 {
-                    string[] Key_Vaule = Line.Split(new String[] { "[", "]: [", "]" }, StringSplitOptions.RemoveEmptyEntries);
-                    if (Key_Vaule.Length == 2 && m_Props.ContainsKey(Key_Vaule[0]) == false)
+                    string[] Key_Value = Line.Split(new String[] { "[", "]: [", "]" }, StringSplitOptions.RemoveEmptyEntries);
+                    if (Key_Value.Length == 2 && m_Props.ContainsKey(Key_Value[0]) == false)
                     {
-                        m_Props.Add(Key_Vaule[0], Key_Vaule[1]);
+                        m_Props.Add(Key_Value[0], Key_Value[1]);
                     }
                 }
             }

@@ -35,7 +35,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 
             return this;
         }
-        public DeviceOperationWindowModel InitializeMaualOKWindow(ButtonStyle buttonStyle)
+        public DeviceOperationWindowModel InitializeManualOKWindow(ButtonStyle buttonStyle)
         {
             ControlTemplate contentControlTemplate = ComponentResources.SingleInstance.GetResource("defaultOKWindowTemplate") as ControlTemplate;
             switch (buttonStyle)
@@ -66,7 +66,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             return this;
         }
         //增加固件升级需求： 取消按钮只存在“×”，不显示“取消”文字
-        public DeviceOperationWindowModel InitializeMaualOKWindow()
+        public DeviceOperationWindowModel InitializeManualOKWindow()
         {
             ControlTemplate contentControlTemplate =
                 VibeFlashComponentResources.SingleInstance.GetResource("defaultDeviceOperationAutoOKWindowTemplateEx") as ControlTemplate;
@@ -84,7 +84,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             return this;
         }
 
-        public DeviceOperationWindowModel InitializeMaualOKWindowEx()
+        public DeviceOperationWindowModel InitializeManualOKWindowEx()
         {
             ControlTemplate contentControlTemplate = ComponentResources.SingleInstance.GetResource("defaultOKWindowTemplateEx") as ControlTemplate;
             base.ContentControlTemplate = contentControlTemplate;

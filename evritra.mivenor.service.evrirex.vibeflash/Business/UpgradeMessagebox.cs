@@ -56,9 +56,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 
             HostProxy.SingleInstance.CurrentDispatcher.BeginInvoke(new Action(() =>
             {
-                _image = Strring2ImageSource(image);
+                _image = String2ImageSource(image);
 
-                _win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonStyle.ZERO).CreateWindow(title, content, "", "", _image, out _model);
+                _win = new DeviceOperationWindowModel().InitializeManualOKWindow(ButtonStyle.ZERO).CreateWindow(title, content, "", "", _image, out _model);
                 HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
                             .ProcessWithMask(() =>
                             {
@@ -87,7 +87,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             HostProxy.SingleInstance.CurrentDispatcher.BeginInvoke(new Action(() =>
             {
                 ImageSource _img = VibeFlashComponentResources.SingleInstance.GetResource("warryImage") as ImageSource;
-                _win = new DeviceOperationWindowModel().InitializeMaualOKWindowEx().CreateWindow(title, content, "", "OK", _img, out _model);
+                _win = new DeviceOperationWindowModel().InitializeManualOKWindowEx().CreateWindow(title, content, "", "OK", _img, out _model);
                 HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationPendent)
                             .ProcessWithMask(() =>
                             {
@@ -111,7 +111,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             OKCancelViewModel _model = null;
             FlashContext.SingleInstance.CurrentDispatcher.BeginInvoke(new Action(() =>
             {
-                _win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonStyle.ZERO).CreateWindow(show_title, show_content, "", "", Strring2ImageSource(image), out _model);
+                _win = new DeviceOperationWindowModel().InitializeManualOKWindow(ButtonStyle.ZERO).CreateWindow(show_title, show_content, "", "", String2ImageSource(image), out _model);
                 HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
                             .ProcessWithMask(() =>
                             {
@@ -180,7 +180,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                     default:
                         break;
                 }
-                EvritraPopupWindow _win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonType).CreateWindow(FlashContext.SingleInstance.HostMainWindowHandle, init_title, init_content, _rightAction, _leftAction, Strring2ImageSource(image));
+                EvritraPopupWindow _win = new DeviceOperationWindowModel().InitializeManualOKWindow(ButtonType).CreateWindow(FlashContext.SingleInstance.HostMainWindowHandle, init_title, init_content, _rightAction, _leftAction, String2ImageSource(image));
                 HostProxy.SingleInstance.HostMaskLayerWrapper.New(_win, true, false, System.Windows.WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
                             .ProcessWithMask(() =>
                             {
@@ -193,7 +193,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             }));
             return res;
         }
-        private ImageSource Strring2ImageSource(string encodeImage)
+        private ImageSource String2ImageSource(string encodeImage)
         {
             try
             {

@@ -11,7 +11,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
     public class WebApiProxy
     {
         private static WebApiProxy _instance;
-        private Dictionary<string, Action<DownloadStatus>> _downlaodTasks;
+        private Dictionary<string, Action<DownloadStatus>> _downloadTasks;
         public static WebApiProxy Instance
         {
             get
@@ -25,7 +25,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
         }
         public WebApiProxy()
         {
-            _downlaodTasks = new Dictionary<string, Action<DownloadStatus>>();
+            _downloadTasks = new Dictionary<string, Action<DownloadStatus>>();
             FlashContext.SingleInstance.DownloadManager.DownloadStatusChanged += new EventHandler<RemoteDownloadStatusEventArgs>(DownloadManager_DownloadStatusChanged);
         }
         public evritra.mivenor.service.common.webservices.Services.Device _DeviceProxy
@@ -35,22 +35,22 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                 return new evritra.mivenor.service.common.webservices.Services.Device();
             }
         }
-        public void SyncUpgradeFlashInfo(UpgradeFlashInfoRequest flshInfo)
+        public void SyncUpgradeFlashInfo(UpgradeFlashInfoRequest flashInfo)
         {
-            _DeviceProxy.PostUpgradeFlashInfo(flshInfo);
+            _DeviceProxy.PostUpgradeFlashInfo(flashInfo);
         }
         private void DownloadManager_DownloadStatusChanged(object sender, RemoteDownloadStatusEventArgs e)
         {
             Action<DownloadStatus> callback;
             lock (this)
             {
-                if (!_downlaodTasks.TryGetValue(e.FileUrl, out callback))
+                if (!_downloadTasks.TryGetValue(e.FileUrl, out callback))
                 {
                     return;
                 }
                 if (e.Status == DownloadStatus.Complete)
                 {
-                    _downlaodTasks.Remove(e.FileUrl);
+                    _downloadTasks.Remove(e.FileUrl);
                 }
             }
             switch (e.Status)
@@ -75,13 +75,13 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             {
                 lock (this)
                 {
-                    if (!_downlaodTasks.ContainsKey(resource.ResourceUrl))
+                    if (!_downloadTasks.ContainsKey(resource.ResourceUrl))
                     {
-                        _downlaodTasks.Add(resource.ResourceUrl, callback);
+                        _downloadTasks.Add(resource.ResourceUrl, callback);
                     }
                     else
                     {
-                        _downlaodTasks[resource.ResourceUrl] += callback;
+                        _downloadTasks[resource.ResourceUrl] += callback;
                     }
                 }
             }

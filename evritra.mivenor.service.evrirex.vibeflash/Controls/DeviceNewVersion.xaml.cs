@@ -87,7 +87,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
                 Device.DeviceInfo found = null;
                 try
                 {
-                    found = ApplcationClass.Instance.FlashOperateCommand.GetNewRomVersion();
+                    found = ApplicationClass.Instance.FlashOperateCommand.GetNewRomVersion();
                 }
                 catch (Exception ex)
                 {

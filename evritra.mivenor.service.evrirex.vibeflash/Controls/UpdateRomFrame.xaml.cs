@@ -25,7 +25,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
     {
         private long deviceInLineStatusLocker = 0;
         private DispatcherTimer TimerSetDownloadValue;
-        DeviceInfo CurrentDevice { get { return ApplcationClass.Instance.FlashOperateCommand.CurrentDevice; } }
+        DeviceInfo CurrentDevice { get { return ApplicationClass.Instance.FlashOperateCommand.CurrentDevice; } }
 
         private string adbPath = string.Empty;
         private DeviceInfoModel mInitDeviceInfoModel = null;
@@ -60,7 +60,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
             char[] testC2 = "reaper.cfg".ToArray();
             IntPtr hwd = User32API.GetCurrentWindowHandle();
             Avatar.Instance.InitializeAvtarEx(hwd, sPath, testC, testC2, testC1);
-            SetUItoViewSoruce();
+            SetUItoViewSource();
             deviceNewVersion.FlashClick += deviceNewVersion_FlashClick;
         }
 
@@ -69,7 +69,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
             System.Threading.ThreadPool.QueueUserWorkItem((a) =>
             {
                 m_flashRunner = new FlashWorkflowRunner();
-                if (m_flashRunner.Load(ApplcationClass.Instance.FlashOperateCommand.CurrentDevice))
+                if (m_flashRunner.Load(ApplicationClass.Instance.FlashOperateCommand.CurrentDevice))
                 {
                     m_flashRunner.AddHandler(this);
                     m_flashRunner.AddHandler(deviceNewVersion);
@@ -87,7 +87,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
             });
         }
 
-        private void SetUItoViewSoruce()
+        private void SetUItoViewSource()
         {
             ManagerUIClass.Instance.ViewsSource.Clear();
             foreach (UIElement item in this.MainGrid.Children)
@@ -144,7 +144,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
         private void OffLineStatusHandler(DeviceEventHandlerArgs e)
         {
             LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.Controls.UpdateRomFrame.DeviceStatusChanged: DeviceStatus WM_DEVICE_OFFLINE ");
-            if (ApplcationClass.Flashing)
+            if (ApplicationClass.Flashing)
             {
                 FlashWorkflowRunner runner = m_flashRunner;
                 if (runner != null && runner.CanCancel)
@@ -183,7 +183,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
             {
                 try
                 {
-                    ApplcationClass.Instance.FlashOperateCommand.Load(deviceObject);
+                    ApplicationClass.Instance.FlashOperateCommand.Load(deviceObject);
                     deviceNewVersion.SetDeviceProperty(deviceObject);
                     deviceNewVersion.CheckRowNewVersion();
                 }

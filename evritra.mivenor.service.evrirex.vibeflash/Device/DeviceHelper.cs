@@ -218,7 +218,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
         {
             try
             {
-                var device = evritra.mivenor.service.evrirex.vibeflash.Business.ApplcationClass.Instance.FlashOperateCommand.CurrentDevice.Device;
+                var device = evritra.mivenor.service.evrirex.vibeflash.Business.ApplicationClass.Instance.FlashOperateCommand.CurrentDevice.Device;
                 if (device == null)
                     return string.Empty;
                 float total = 0f;

@@ -57,7 +57,7 @@ namespace evritra.mivenor.service.evrirex.rescue.Business.Message
             {
                 string left = buttonContent.Length > 0 ? buttonContent[0] : string.Empty;
                 string right = ButtonType == ButtonStyle.Two && buttonContent.Length > 1 ? buttonContent[1] : string.Empty;
-                EvritraPopupWindow win = new DeviceOperationWindowModel().InitializeMaualOKWindow(ButtonType).CreateWindow(FlashContext.SingleInstance.HostMainWindowHandle, title, content, right, left, image);
+                EvritraPopupWindow win = new DeviceOperationWindowModel().InitializeManualOKWindow(ButtonType).CreateWindow(FlashContext.SingleInstance.HostMainWindowHandle, title, content, right, left, image);
                 HostProxy.SingleInstance.HostMaskLayerWrapper.New(win, true, false, WindowStartupLocation.CenterOwner, HostMaskLayerWrapper.CloseMaskOperation.OperationAutomatic)
                     .ProcessWithMask(() => win.ShowDialog());
                 if (!win.WindowModel.GetViewModel<OKCancelViewModel>().IsOKResult)

@@ -8,11 +8,11 @@ using evritra.mivenor.service.common.utilities;
 
 namespace evritra.mivenor.service.evrirex.vibeflash
 {
-    public class ResourceReadlyCheckWorkflowLoader : IFlashWorkflowLoader
+    public class ResourceReadyCheckWorkflowLoader : IFlashWorkflowLoader
     {
         private DeviceInfo deviceInfo;
 
-        public ResourceReadlyCheckWorkflowLoader(DeviceInfo deviceInfo)
+        public ResourceReadyCheckWorkflowLoader(DeviceInfo deviceInfo)
         {
             this.deviceInfo = deviceInfo;
         }
@@ -35,12 +35,12 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
             // The step is loaded with the workflow it belongs to, so it can later read the
             // FlashConfig passed as Args below.
-            IStep current = new ResourceReadlyCheck();
+            IStep current = new ResourceReadyCheck();
             current.Load("ResourceReadlyCheck", null, workflow);
             steps.Add(current);
 
             WorkflowInfo workflowInfo = new WorkflowInfo();
-            // The FlashConfig is the workflow's Args; ResourceReadlyCheck casts Args back to
+            // The FlashConfig is the workflow's Args; ResourceReadyCheck casts Args back to
             // FlashConfig.
             workflowInfo.Load("StandWorkflow", flashConfig, steps);
 

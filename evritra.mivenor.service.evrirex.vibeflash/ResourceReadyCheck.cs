@@ -8,10 +8,10 @@ using System;
 
 namespace evritra.mivenor.service.evrirex.vibeflash
 {
-    public class ResourceReadlyCheck : StepBase
+    public class ResourceReadyCheck : StepBase
     {
         private Guid InstanceID = Guid.Empty;
-        public ResourceReadlyCheck() : base()
+        public ResourceReadyCheck() : base()
         {
             this.InstanceID = Guid.NewGuid();
         }
@@ -22,7 +22,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             this.CanCancel = true;
             this.WorkFlow.PauseNextStep();
             this.OutPut("BusinessKey", "ResourceReadlyChecking");
-            // Args is the FlashConfig built by ResourceReadlyCheckWorkflowLoader.
+            // Args is the FlashConfig built by ResourceReadyCheckWorkflowLoader.
             FlashConfig info = (FlashConfig)this.WorkFlow.WorkflowInfo.Args;
             // APK configuration is checked before ROM configuration, so when both are missing, the
             // APK failure is reported.

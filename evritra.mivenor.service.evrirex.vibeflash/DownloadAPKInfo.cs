@@ -4,7 +4,7 @@ using evritra.mivenor.service.framework.download.DownloadUnity;
 
 namespace evritra.mivenor.service.evrirex.vibeflash
 {
-    public class DownlaodAPKInfo : AbstractDownloadInfo
+    public class DownloadAPKInfo : AbstractDownloadInfo
     {
         /// <summary>
         /// Downloads default to a "downloads" folder under the application's base directory until

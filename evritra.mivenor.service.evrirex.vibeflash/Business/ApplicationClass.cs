@@ -2,13 +2,13 @@ using evritra.mivenor.service.evrirex.vibeflash.common;
 
 namespace evritra.mivenor.service.evrirex.vibeflash.Business
 {
-    public class ApplcationClass
+    public class ApplicationClass
     {
-        private static volatile ApplcationClass _instance = null;
+        private static volatile ApplicationClass _instance = null;
         private static readonly object lockHelper = new object();
-        private ApplcationClass() { }
+        private ApplicationClass() { }
 
-        public static ApplcationClass Instance
+        public static ApplicationClass Instance
         {
             get
             {
@@ -18,7 +18,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
                     {
                         if (_instance == null)
                         {
-                            _instance = new ApplcationClass();
+                            _instance = new ApplicationClass();
                         }
                     }
                 }

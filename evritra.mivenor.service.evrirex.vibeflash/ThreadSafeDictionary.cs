@@ -6,12 +6,12 @@ namespace evritra.mivenor.service.evrirex.vibeflash
     /// Every operation holds syncObj, so calls from several threads never touch the inner
     /// Dictionary at the same time.
     /// </summary>
-    public class ThreadSafeDictinoary<TKey, TValue>
+    public class ThreadSafeDictionary<TKey, TValue>
     {
         protected readonly object syncObj;
         protected Dictionary<TKey, TValue> values;
 
-        public ThreadSafeDictinoary()
+        public ThreadSafeDictionary()
         {
             this.syncObj = new object();
             this.values = new Dictionary<TKey, TValue>();
