@@ -16,15 +16,13 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         public DeviceInfo GetOTAFlashingConfig(string brand, string modelName, string hwCode, string carrier)
         {
             LogHelper.LogInstance.Info(string.Format("Begin get ota server config [Brand:{0}][ModelName:{1}][HWCode:{2}][Carrier:{3}] ", brand, modelName, hwCode, carrier));
-            // This instance is always replaced by the service result.
-            DeviceInfo deviceInfo = new DeviceInfo();
             evritra.mivenor.service.common.webservices.Services.Device svr = new evritra.mivenor.service.common.webservices.Services.Device();
             DeviceRequest request = new DeviceRequest();
             request.brand = brand;
             request.modelName = modelName;
             request.hwcode = hwCode;
             request.carrier = carrier;
-            deviceInfo = svr.VibeFlashConfig(request);
+            DeviceInfo deviceInfo = svr.VibeFlashConfig(request);
             LogHelper.LogInstance.Info(string.Format("Server ota config responsed [Brand:{0}][ModelName:{1}][HWCode:{2}][Carrier:{3}] ota server config instance is {4}", 
                 brand, modelName, hwCode, carrier, null == deviceInfo ? "null" : "not null"));
             return deviceInfo;

@@ -113,9 +113,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 				LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.FlashOperate.connect_phone(DeviceInfo device): apk havn't install");
 				string cmd = $"install \"{Content.signed_apk[0]}\"";
 				LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.FlashOperate.connect_phone(DeviceInfo device): install apk 'OnekeyUpdate_signed_rdv2.apk'");
-				string text2 = AdbCmdRunner.ExecuteAdbCommand(new AdbCommand(cmd), true);
-				text2 = text2.ToLower().Trim();
-				if ((text2.Length == 0 || text2.Contains("fail") || text2.Contains("can't") || text2.Contains("error")) && !text2.Contains("install_failed_already_exists"))
+				string installResult = AdbCmdRunner.ExecuteAdbCommand(new AdbCommand(cmd), true);
+				installResult = installResult.ToLower().Trim();
+				if ((installResult.Length == 0 || installResult.Contains("fail") || installResult.Contains("can't") || installResult.Contains("error")) && !installResult.Contains("install_failed_already_exists"))
 				{
 					LogHelper.LogInstance.Error("evritra.mivenor.service.evrirex.vibeflash.FlashOperate.connect_phone(DeviceInfo device): install apk failed");
 					m_device.Status = BusinessStatus.INSTALL_APK_FAILED;
@@ -160,7 +160,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 		private int firmware_query_thread(DeviceInfo device)
 		{
 			device.Status = BusinessStatus.CHECK_DEVICE_UPDATE;
-			for (int num = 0; firmware_cnt > 0 && num < firmware_cnt || (num == firmware_cnt && firmware_cnt == 0); num++)
+			for (int attempt = 0; firmware_cnt > 0 && attempt < firmware_cnt || (attempt == firmware_cnt && firmware_cnt == 0); attempt++)
 			{
 				string text = get_query_url_text(device);
 				LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.FlashOperate.firmware_query(DeviceInfo device): get_query_url_text execute result: " + text);
@@ -259,37 +259,37 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 				return;
 			}
 			firmware_realtransfer(device);
-			int num = 0;
-			int num2 = 0;
-			int num3 = 0;
+			int waits = 0;
+			int progress = 0;
+			int percent = 0;
 			string cmd = string.Empty;
 			cmd = ((!device.Device.ModelName.Contains("A3500")) ? string.Format("ls -l {0}/{1}", device.CurrentStorageInfo.path, updateFileName) : string.Format("ls -l {0}/{1}", " /storage/sdcard1", updateFileName));
 			while (true)
 			{
 				if (firmware_transfer_handle.active && device.Status != BusinessStatus.ROM_TRANSFER_FINISHED)
 				{
-					num = 0;
-					while (firmware_transfer_handle.active && num++ < 100)
+					waits = 0;
+					while (firmware_transfer_handle.active && waits++ < 100)
 					{
 						Thread.Sleep(10);
 					}
 					string text = AdbCmdRunner.ExecuteAdbCommand(AdbCmdRunner.AdbShellCommand(cmd), true).Trim().ToLower();
-					string[] array = Regex.Split(text, " +");
-					if (!text.Contains("no such") && array.Length > 3)
+					string[] fields = Regex.Split(text, " +");
+					if (!text.Contains("no such") && fields.Length > 3)
 					{
-						num3 = (int)(long.Parse(array[3]) * 100 / device.CurrentRom.downloadFileSize);
-						if (num3 > num2)
+						percent = (int)(long.Parse(fields[3]) * 100 / device.CurrentRom.downloadFileSize);
+						if (percent > progress)
 						{
-							num2 = num3;
-							device.FireProgressChanged(num2);
+							progress = percent;
+							device.FireProgressChanged(progress);
 						}
 					}
 					continue;
 				}
 				break;
 			}
-			LogHelper.LogInstance.Info($"evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_transfer_thread: Rom Transfer Progress {num2.ToString()}");
-			if (num2 < 100)
+			LogHelper.LogInstance.Info($"evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_transfer_thread: Rom Transfer Progress {progress.ToString()}");
+			if (progress < 100)
 			{
 				device.Status = BusinessStatus.ROM_TRANSFER_FAILED;
 			}
@@ -304,7 +304,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 			LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_update_thread: Device Update Start");
 			device.Status = BusinessStatus.PHONE_UPDATE_BEGIN;
 			err = true;
-			bool flag = true;
+			bool tryNext = true;
 			for (int i = 0; i < Content.signed_apk.Length && firmware_update_handle.active; i++)
 			{
 				AdbCmdRunner.ExecuteAdbCommandNoReturn(new AdbCommand("uninstall com.evritra.onekeyupdate"));
@@ -330,26 +330,26 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 						clear_exchange_info();
 						clear_ota_update_result();
 						AdbCmdRunner.ExecuteAdbCommandNoReturn(AdbCmdRunner.AdbShellCommand($"am broadcast -n {Content.receiver_name} -a com.evritra.onekeyupdate.action.START_UPDATE --es phypath {device.CurrentStorageInfo.path} --es inspath {device.CurrentStorageInfo.inst}"));
-						int num3 = -1;
-						int num2 = -1;
-						int num4 = 0;
+						int progress = -1;
+						int lastProgress = -1;
+						int result = 0;
 						Thread.Sleep(1000);
 						while (firmware_update_handle.active)
 						{
-							num3 = get_ota_update_progress();
-							num4 = get_ota_update_result();
-							if (num3 != num2)
+							progress = get_ota_update_progress();
+							result = get_ota_update_result();
+							if (progress != lastProgress)
 							{
-								num2 = num3;
-								device.FireProgressChanged(num2);
+								lastProgress = progress;
+								device.FireProgressChanged(lastProgress);
 							}
-							if (num4 >= 0)
+							if (result >= 0)
 							{
 								break;
 							}
 							Thread.Sleep(1500);
 						}
-						if (num4 == 0)
+						if (result == 0)
 						{
 							LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_update_thread: Device Support Online Update Success");
 							device.Status = BusinessStatus.PHONE_UPDATE_SUCCESS;
@@ -366,12 +366,12 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 					clear_exchange_info();
 					AdbCmdRunner.ExecuteAdbCommandNoReturn(AdbCmdRunner.AdbShellCommand($"am broadcast -n {Content.receiver_name} -a com.evritra.onekeyupdate.action.START_UPDATE --es phypath {device.CurrentStorageInfo.path} --es inspath {device.CurrentStorageInfo.inst}"));
 					LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_update_thread: Check Update Result Start");
-					flag = true;
-					int num = 1000;
-					while (firmware_update_handle.active && num > 0)
+					tryNext = true;
+					int checks = 1000;
+					while (firmware_update_handle.active && checks > 0)
 					{
 						Thread.Sleep(10);
-						num--;
+						checks--;
 						text = AdbCmdRunner.ExecuteAdbCommand(AdbCmdRunner.AdbShellCommand($"cat {Content.exchange_file_name}").WithTimeout(1500), true);
 						LogHelper.LogInstance.Info($"evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_update_thread Result Data: {text}");
 						text = text.Trim().ToLower();
@@ -383,24 +383,24 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 								{
 									break;
 								}
-								flag = true;
+								tryNext = true;
 								break;
 							}
 							if (!text.Contains("error: device not found") && !string.IsNullOrEmpty(text))
 							{
 								continue;
 							}
-							flag = false;
+							tryNext = false;
 						}
 						else
 						{
-							flag = true;
+							tryNext = true;
 						}
 						break;
 					}
 					LogHelper.LogInstance.Info("evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_update_thread: Check Update Result End");
-					LogHelper.LogInstance.Info($"evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_update_thread: Device Outline Update [try next: {flag}]");
-					err = (flag ? true : false);
+					LogHelper.LogInstance.Info($"evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_update_thread: Device Outline Update [try next: {tryNext}]");
+					err = tryNext;
 					LogHelper.LogInstance.Info($"evritra.mivenor.service.evrirex.vibeflash.Business.FlashOperate.firmware_update_thread: Device Outline Update [err: {err}]");
 				}
 			}
@@ -554,10 +554,10 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 
 		private void clear_ota_update_result()
 		{
-			int num = 0;
-			for (num = 0; num < Content.ota_update_result_files.Length; num++)
+			int i = 0;
+			for (i = 0; i < Content.ota_update_result_files.Length; i++)
 			{
-				AdbCmdRunner.ExecuteAdbCommandNoReturn(AdbCmdRunner.AdbShellCommand($"rm {Content.ota_update_result_files[num]}"));
+				AdbCmdRunner.ExecuteAdbCommandNoReturn(AdbCmdRunner.AdbShellCommand($"rm {Content.ota_update_result_files[i]}"));
 			}
 		}
 

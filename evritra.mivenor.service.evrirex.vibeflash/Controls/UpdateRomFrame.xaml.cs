@@ -55,11 +55,11 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
 #if ReleaseLog || Debug
             sPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "plugins\\8ab04aa975e34f1ca4f9dc3a81374e2c", "reaper_x86_Debug_MultiByte.dll");
 #endif
-            char[] testC = StaticHelper.GetPath("log").ToArray();
-            char[] testC1 = AppDomain.CurrentDomain.BaseDirectory.ToArray();
-            char[] testC2 = "reaper.cfg".ToArray();
+            char[] logFolder = StaticHelper.GetPath("log").ToArray();
+            char[] baseFolder = AppDomain.CurrentDomain.BaseDirectory.ToArray();
+            char[] configFile = "reaper.cfg".ToArray();
             IntPtr hwd = User32API.GetCurrentWindowHandle();
-            Avatar.Instance.InitializeAvtarEx(hwd, sPath, testC, testC2, testC1);
+            Avatar.Instance.InitializeAvatarEx(hwd, sPath, logFolder, configFile, baseFolder);
             SetUItoViewSource();
             deviceNewVersion.FlashClick += deviceNewVersion_FlashClick;
         }

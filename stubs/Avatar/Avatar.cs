@@ -13,7 +13,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
             get { return instance; }
         }
 
-        public void InitializeAvtarEx(IntPtr windowHandle, string dllPath, char[] logFolder, char[] configFile, char[] baseFolder)
+        public void InitializeAvatarEx(IntPtr windowHandle, string dllPath, char[] logFolder, char[] configFile, char[] baseFolder)
         {
         }
 
