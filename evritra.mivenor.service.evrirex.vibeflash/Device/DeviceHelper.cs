@@ -212,7 +212,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
         }
         /// <summary>
         /// Flag 0 formats total internal storage and 1 formats used. Any other flag leaves 0. The
-        /// result matches df's short form so comparValue can compare the two.
+        /// result matches df's short form so compareValue can compare the two.
         /// </summary>
         public string getInternalStorageSize(int flag)
         {
@@ -284,7 +284,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
         /// Drops the last character of each string as the unit and compares the numbers. "5.0G" and
         /// "5G" are equal. Any parse error counts as unequal.
         /// </summary>
-        private bool comparValue(string str1, string str2)
+        private bool compareValue(string str1, string str2)
         {
             try
             {
@@ -339,7 +339,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
                 {
                     // Several rows can pass the path test, so the row's total must equal the
                     // device's own formatted total.
-                    if (comparValue(getInternalStorageSize(0), lines[1]))
+                    if (compareValue(getInternalStorageSize(0), lines[1]))
                     {
                         info.partition = lines[0];
                         info.total = lines[1];
