@@ -94,8 +94,8 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
             {
                 if (item is IViewBase)
                 {
-                    IViewBase temp = item as IViewBase;
-                    ManagerUIClass.Instance.ViewsSource.Add(temp.StrViewId, temp);
+                    IViewBase view = item as IViewBase;
+                    ManagerUIClass.Instance.ViewsSource.Add(view.StrViewId, view);
                 }
             }
         }

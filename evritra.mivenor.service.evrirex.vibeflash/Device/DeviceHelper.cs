@@ -241,13 +241,13 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Device
                 // "5.0G".
                 while (number >= 1)
                 {
-                    double tmpb = 1;
+                    double divisor = 1;
                     for (int i = 0; i <= meg; i++)
                     {
-                        tmpb *= 1024;
+                        divisor *= 1024;
                     }
 
-                    number = total / tmpb;
+                    number = total / divisor;
                     meg++;
                 }
 
