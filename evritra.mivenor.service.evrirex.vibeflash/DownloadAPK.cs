@@ -78,7 +78,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
             // Subscribed before any download is queued, so no status change for these items can be
             // missed.
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged += DownloadManager_DownloadStatusChanged;
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged += DownloadManager_DownloadStatusChanged;
             Thread.Sleep(1000);
             // Status events wait on the lock until every item is queued, so the finish check
             // counts them all.
@@ -97,7 +97,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     // A null value marks a queued item with no reported status yet; it counts as
                     // unfinished.
                     taskMapping[downloadItem] = null;
-                    VibleFlashContext.SingleInstance.DownloadManager.DownloadService.AddAuto(downloadItem);
+                    VibeFlashContext.SingleInstance.DownloadManager.DownloadService.AddAuto(downloadItem);
                 }
             }
             return ExecutionResult.Success;
@@ -108,7 +108,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         /// </summary>
         public override void Dispose()
         {
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             base.Dispose();
         }
 
@@ -120,7 +120,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             // After a cancel the flash is reported as failed and the screen switches to the
             // wait-for-connect view.
             base.Cancel();
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             CanCancel = true;
             OutPut("FlashFailed", new FlashFailMessage() { FailedType = FailedType.APKDownloadFailed });
             OutPut("DisplayCurrentView", new DisplayViewParams()
@@ -225,7 +225,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
                     Debug.WriteLine("haveHandleDownloadFinished:" + haveHandleDownloadFinished.ToString());
                     haveHandleDownloadFinished = true;
-                    VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
+                    VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
                     // No value is null here, because every entry was counted as finished. Example:
                     // with 3 entries, 2 Success and 1 Error give "ManaySuccess", and 0 Success
                     // gives "AllFail"; both report FlashFailed.

@@ -54,7 +54,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             InstanceID = System.Guid.NewGuid();
             // The subscription starts before Run fills taskMapping. Events that arrive earlier
             // fail the ContainsKey check and are dropped.
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged += new EventHandler<RemoteDownloadStatusEventArgs>(DownloadManager_DownloadStatusChanged);
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged += new EventHandler<RemoteDownloadStatusEventArgs>(DownloadManager_DownloadStatusChanged);
         }
 
         private Dictionary<string, DownloadTaskItem> taskMapping = new Dictionary<string, DownloadTaskItem>();
@@ -112,7 +112,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             // queues no download.
             foreach (var kvItem in taskMapping)
             {
-                VibleFlashContext.SingleInstance.DownloadManager.DownloadService.AddAuto(kvItem.Value.DownloadParams);
+                VibeFlashContext.SingleInstance.DownloadManager.DownloadService.AddAuto(kvItem.Value.DownloadParams);
             }
             // Success here means the downloads are queued, not finished.
             return ExecutionResult.Success;
@@ -151,7 +151,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         }
         public override void Dispose()
         {
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             base.Dispose();
         }
         public override void Cancel()
@@ -159,7 +159,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             base.Cancel();
             foreach (var kvItem in this.taskMapping)
             {
-                VibleFlashContext.SingleInstance.DownloadManager.DownloadService.Stop(kvItem.Key);
+                VibeFlashContext.SingleInstance.DownloadManager.DownloadService.Stop(kvItem.Key);
             }
             this.CanCancel = true;
             OutPut("FlashFailed", new FlashFailMessage() { FailedType = FailedType.APKDownloadFailed });
@@ -289,7 +289,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     // Downloading, Idle or Started are stopped.
                     if (kvItem.Value.DownloadParams.Status == DownloadStatus.Downloading || kvItem.Value.DownloadParams.Status == DownloadStatus.Idle || kvItem.Value.DownloadParams.Status == DownloadStatus.Started)
                     {
-                        VibleFlashContext.SingleInstance.DownloadManager.DownloadService.Stop(kvItem.Key);
+                        VibeFlashContext.SingleInstance.DownloadManager.DownloadService.Stop(kvItem.Key);
                     }
                 }
                 // The failure type comes from the file that failed, so a ROM failure is reported
@@ -343,7 +343,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                     haveHandleDownloadFinished = true;
                     // A new delegate for the same target and method compares equal, so this
                     // removes the handler added in the constructor.
-                    VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= new EventHandler<RemoteDownloadStatusEventArgs>(DownloadManager_DownloadStatusChanged);
+                    VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= new EventHandler<RemoteDownloadStatusEventArgs>(DownloadManager_DownloadStatusChanged);
                     // Stricter than HandleDownloadSuccessStatus because Verifying is not counted.
                     // Example: 2 Completed and 1 VerifyFailed out of 3 gives the partial branch.
                     int downloadSuccessfulCount = this.taskMapping.Where((m) => m.Value.DownloadResult.Status == DownloadStatus.Completed || m.Value.DownloadResult.Status == DownloadStatus.VerifyCompleted).Count();
@@ -386,7 +386,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
             int totalCount = this.taskMapping.Count;
             if (finishedCount == totalCount)
             {
-                VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= new EventHandler<RemoteDownloadStatusEventArgs>(DownloadManager_DownloadStatusChanged);
+                VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= new EventHandler<RemoteDownloadStatusEventArgs>(DownloadManager_DownloadStatusChanged);
             }
         }
     }

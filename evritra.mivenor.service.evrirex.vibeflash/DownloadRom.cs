@@ -57,9 +57,9 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
             // Subscribes before AddAuto so a status raised right after the request is queued still
             // reaches the handler.
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged += DownloadManager_DownloadStatusChanged;
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged += DownloadManager_DownloadStatusChanged;
 
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadService.AddAuto(CreateDownloadRomInfo(romInfo));
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadService.AddAuto(CreateDownloadRomInfo(romInfo));
 
             return ExecutionResult.Success;
         }
@@ -109,7 +109,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         public override void Cancel()
         {
             base.Cancel();
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             this.CanCancel = true;
             this.OutPut("FlashFailed", new FlashFailMessage { FailedType = FailedType.ROMDownloadFailed });
             OutPut("DisplayCurrentView", new DisplayViewParams { ViewID = "553E87B6-A496-45D7-B878-170918C9565A", Params = ConnectStatus.WaitForConnect });
@@ -144,7 +144,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
                 if (!HaveRunNextStep)
                 {
                     HaveRunNextStep = true;
-                    VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
+                    VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
                     WorkFlow.Run();
                 }
             }
@@ -152,7 +152,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
         private void HandleDownloadFailedStatus()
         {
-            VibleFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
+            VibeFlashContext.SingleInstance.DownloadManager.DownloadStatusChanged -= DownloadManager_DownloadStatusChanged;
             this.OutPut("DisplayCurrentView", new DisplayViewParams { Params = null });
         }
     }

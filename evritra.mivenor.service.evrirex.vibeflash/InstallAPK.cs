@@ -38,7 +38,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
 
                 // Resolves the local file from the APK's download URL. One missing file fails the
                 // whole step without trying the APKs after it.
-                string filePath = VibleFlashContext.SingleInstance.DownloadManager.DownloadService.GetFilePath(apk.DownloadURL);
+                string filePath = VibeFlashContext.SingleInstance.DownloadManager.DownloadService.GetFilePath(apk.DownloadURL);
                 if (!GlobalFun.Exists(filePath))
                 {
                     LogHelper.LogInstance.Debug(string.Format("Apk not exist,flash failed:{0}", filePath));

@@ -33,7 +33,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         public Plugin(evritra.mivenor.service.evrirex.flash.common.FlashContext context, DeviceInfoModel connectDeviceInfo, GoogleAnalytics.Tracker tracker)
         {
             _connectDeviceInfo = connectDeviceInfo;
-            VibleFlashContext.Initialize(context);
+            VibeFlashContext.Initialize(context);
             if (null == Plugin.Tracker)
             {
                 Plugin.Tracker = tracker;

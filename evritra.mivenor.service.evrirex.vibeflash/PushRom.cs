@@ -14,7 +14,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         public override ExecutionResult Run()
         {
             FlashConfig config = (FlashConfig)this.WorkFlow.WorkflowInfo.Args;
-            string filePath = VibleFlashContext.SingleInstance.DownloadManager.DownloadService.GetFilePath(config.RomInfo.DownloadURL);
+            string filePath = VibeFlashContext.SingleInstance.DownloadManager.DownloadService.GetFilePath(config.RomInfo.DownloadURL);
             if (!GlobalFun.Exists(filePath))
             {
                 LogHelper.LogInstance.Debug(string.Format("Rom not exist,flash failed:{0}", filePath));

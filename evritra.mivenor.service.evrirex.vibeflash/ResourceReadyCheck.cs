@@ -72,7 +72,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash
         /// </summary>
         private bool FileExists(string url)
         {
-            return GlobalFun.Exists(VibleFlashContext.SingleInstance.DownloadManager.DownloadService.GetFilePath(url));
+            return GlobalFun.Exists(VibeFlashContext.SingleInstance.DownloadManager.DownloadService.GetFilePath(url));
         }
 
         public override void Dispose()

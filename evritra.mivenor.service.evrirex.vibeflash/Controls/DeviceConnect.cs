@@ -70,7 +70,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
             dData.Parameter = "RescueFlash";
             // The view switch runs before the analytics event, so if FrameCallback throws, the
             // click is not tracked.
-            VibleFlashContext.SingleInstance.FrameCallback(string.Empty, dData);
+            VibeFlashContext.SingleInstance.FrameCallback(string.Empty, dData);
             ((SimpleTracker)Plugin.Tracker).Send(
                 HitBuilder.CreateCustomEvent(Plugin.Category, "goRescueBtnClick", "go rescue button click", 0L).Build());
         }

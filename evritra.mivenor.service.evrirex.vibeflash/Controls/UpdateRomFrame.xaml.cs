@@ -104,7 +104,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
         void InitializeUsbWater()
         {
             AdbCmdRunner.RunPath = adbPath;
-            VibleFlashContext.SingleInstance.DeviceManager.DeviceStatusChanged += DeviceManager_DeviceStatusChanged;
+            VibeFlashContext.SingleInstance.DeviceManager.DeviceStatusChanged += DeviceManager_DeviceStatusChanged;
 
         }
 
@@ -216,7 +216,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Controls
                 m_flashRunner.Dispose();
                 m_flashRunner = null;
             }
-            VibleFlashContext.SingleInstance.DeviceManager.FireDeviceStatusChanged();            
+            VibeFlashContext.SingleInstance.DeviceManager.FireDeviceStatusChanged();            
         }
 
         void CurrentDevice_OnBusinessStatusChanged(object sender, BusinessStatusChangedEventArgs e)

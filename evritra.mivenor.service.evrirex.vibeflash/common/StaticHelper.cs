@@ -58,20 +58,20 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
         public static string GetRandomStr(int count)
         {
             int iGetChar;
-            string sRandowStr = string.Empty;
+            string sRandomStr = string.Empty;
             // A new Random per call is seeded from the clock, so calls close together can return
             // the same string.
-            Random vRandow = new Random();
+            Random vRandom = new Random();
 
             for (int i = 0; i < count; i++)
             {
                 // Produces uppercase A to Z only; for example Next() % 26 giving 2 becomes 67,
                 // which is 'C'.
-                iGetChar = (vRandow.Next() % 26);
+                iGetChar = (vRandom.Next() % 26);
                 iGetChar = iGetChar + 65;
-                sRandowStr += ((char)iGetChar).ToString();
+                sRandomStr += ((char)iGetChar).ToString();
             }
-            return sRandowStr;
+            return sRandomStr;
 
         }
         /// <summary>

@@ -67,7 +67,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                     {
                         return;
                     }
-                    handle.threadHanlde = new Thread(() =>
+                    handle.threadHandle = new Thread(() =>
                     {
                         TaskStatus ts = new TaskStatus();
                         // An exception from the task is reported to the callback as a failure.
@@ -96,11 +96,11 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                             this.taskHandleList.Remove(handle);
                         }
                     });
-                    handle.threadHanlde.IsBackground = true;
-                    handle.threadHanlde.Priority = ThreadPriority.Normal;
+                    handle.threadHandle.IsBackground = true;
+                    handle.threadHandle.Priority = ThreadPriority.Normal;
                     // Set before the thread starts, so a second Start finds the task running.
                     handle.taskState = TaskState.PROCESSING;
-                    handle.threadHanlde.Start();
+                    handle.threadHandle.Start();
                 }
                 
             }
@@ -155,7 +155,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                     {
                         handle.callback = null;
                         // Retries every 10 ms until Abort no longer throws.
-                        handle.threadHanlde.Abort();
+                        handle.threadHandle.Abort();
                         handle.taskState = TaskState.ABORTED;
                         doing = false; // 如果没有抛出异常, exit the loop
                     }
@@ -186,7 +186,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
             public ClientHandle clientHandle;
             public Action<TaskStatus> callback;
             public Action task;
-            public Thread threadHanlde;
+            public Thread threadHandle;
             public TaskState taskState;
         }
     }

@@ -9,7 +9,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
     /// <summary>
     /// Thin wrapper over the shared flash context exposing only the services this module uses.
     /// </summary>
-    public class VibleFlashContext
+    public class VibeFlashContext
     {
         /// <summary>
         /// Static, so every instance, including one replaced by Initialize, reads the latest
@@ -17,14 +17,14 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
         /// </summary>
         private static FlashContext _flashContext;
 
-        private static VibleFlashContext _singleInstance;
+        private static VibeFlashContext _singleInstance;
 
         public static void Initialize(FlashContext context)
         {
-            _singleInstance = new VibleFlashContext(context);
+            _singleInstance = new VibeFlashContext(context);
         }
 
-        private VibleFlashContext(FlashContext context)
+        private VibeFlashContext(FlashContext context)
         {
             IHost hooked = _flashContext?.Host;
             _flashContext = context;
@@ -34,7 +34,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                 _flashContext.Host.AddHook(new System.Windows.Interop.HwndSourceHook(PopupManager.WndProc));
         }
 
-        public Dispatcher CurrentSispatcher
+        public Dispatcher CurrentDispatcher
         {
             get
             {
@@ -102,7 +102,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
             }
         }
 
-        public static VibleFlashContext SingleInstance
+        public static VibeFlashContext SingleInstance
         {
             get
             {
@@ -110,7 +110,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                 {
                     // Lazily falls back to the global flash context when Initialize was never
                     // called; this is not thread-safe.
-                    _singleInstance = new VibleFlashContext(FlashContext.SingleInstance);
+                    _singleInstance = new VibeFlashContext(FlashContext.SingleInstance);
                 }
                 return _singleInstance;
             }
