@@ -84,13 +84,13 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
         private const int WM_KILL_ADBSERVER_FAIL = 11070;
         private const int WM_KILL_ADBSERVER_FAIL_1 = 11071;
 
-        private const int WM_DIRVER_RESTART_OS = 11072;
-        private const int WM_DIRVER_NOT_DIRVER = 11073;
+        private const int WM_DRIVER_RESTART_OS = 11072;
+        private const int WM_DRIVER_NOT_DRIVER = 11073;
 
         private const int WM_ALWAYS_NOT_CONNECT = 11074;
         private const int WM_ANDROID_SYSTEM_ERR = 11075;
         private const int WM_PHONE_ADBDEBUG_AUTH = 11076;
-        private const int WM_PHONE_SLIENT_ADB_NOT_OPEN = 11077;
+        private const int WM_PHONE_SILENT_ADB_NOT_OPEN = 11077;
         #endregion
 
         // Instance For Usb Sdk Helper
@@ -374,7 +374,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
 
         #endregion
 
-        #region Callbcak
+        #region Callback
 
         /// <summary>
         /// 回调函数
@@ -390,7 +390,7 @@ namespace evritra.mivenor.service.framework.devicelistener.usbsdk
 
             try
             {
-                deviceInfoObject = JsonHelper.DeserializeJson2Jobjcet(device_info);
+                deviceInfoObject = JsonHelper.DeserializeJson2JObject(device_info);
             }
             catch (Exception ex)
             {
