@@ -66,7 +66,7 @@ namespace evritra.mivenor.service.evrirex.phoneManager.Business
                         if (null != callback)
                             callback(ProgressStatus.Success);
                     }
-                    catch (CacnelException)
+                    catch (CancelException)
                     {
                         common.log.LogHelper.LogInstance.Debug("Backup/Restore already cancel;");
                         if (null != callback)

@@ -5,9 +5,9 @@ namespace evritra.mivenor.service.evrirex.phoneManager.Business.BackupRestore
     /// <summary>
     /// Derives from BackupRestoreException so any catch of the base type also catches cancellation.
     /// </summary>
-    public class CacnelException : BackupRestoreException
+    public class CancelException : BackupRestoreException
     {
-        public CacnelException(string message) : base(message) { }
-        public CacnelException(string message, Exception innerException) : base(message, innerException) { }
+        public CancelException(string message) : base(message) { }
+        public CancelException(string message, Exception innerException) : base(message, innerException) { }
     }
 }
