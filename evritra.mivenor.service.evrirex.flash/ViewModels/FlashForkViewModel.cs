@@ -27,7 +27,7 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
                 MouseOverBackground = new SolidColorBrush(Color.FromRgb(155, 90, 4)),
                 Foreground = new SolidColorBrush(Color.FromRgb(255, 255, 255)),
                 FontSize = Convert.ToDouble(fontSizeConverter.ConvertFromString("9pt")),
-                ClickCommand = new ReplayCommand(VibeFlashButtonClickCommandHandler)
+                ClickCommand = new RelayCommand(VibeFlashButtonClickCommandHandler)
             };
             RescueButtonViewModel = new ButtonViewModel()
             {
@@ -35,7 +35,7 @@ namespace evritra.mivenor.service.evrirex.flash.ViewModels
                 MouseOverBackground = new SolidColorBrush(Color.FromRgb(155, 90, 4)),
                 Foreground = new SolidColorBrush(Color.FromRgb(255, 255, 255)),
                 FontSize = Convert.ToDouble(fontSizeConverter.ConvertFromString("9pt")),
-                ClickCommand = new ReplayCommand(RescueButtonClickCommandHandler)
+                ClickCommand = new RelayCommand(RescueButtonClickCommandHandler)
             };
         }
         public ButtonViewModel VibeFlashButtonViewModel { get; set; }

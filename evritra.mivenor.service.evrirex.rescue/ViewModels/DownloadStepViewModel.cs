@@ -52,7 +52,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
 
             this.DownloadButtonViewModel = new DownloadButtonViewModel()
             {
-                ClickCommand = new ReplayCommand(DownloadButtonClickCommandHandler),
+                ClickCommand = new RelayCommand(DownloadButtonClickCommandHandler),
                 TopBackgroundBrush = new ImageBrush(ComponentResources.SingleInstance.GetResource("drawingImage_downloadTopNormal") as ImageSource) { Stretch = Stretch.None },
                 TopMouseOverBackgroundBrush = new ImageBrush(ComponentResources.SingleInstance.GetResource("drawingImage_downloadTopMouseOver") as ImageSource) { Stretch = Stretch.None },
                 TopDisabledBackgroundBrush = new ImageBrush(ComponentResources.SingleInstance.GetResource("drawingImage_downloadDisableTopNormal") as ImageSource) { Stretch = Stretch.None },

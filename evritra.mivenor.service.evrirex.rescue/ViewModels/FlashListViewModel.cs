@@ -8,8 +8,8 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
     public class FlashListViewModel : RescueViewModelBase
     {
         #region Commands
-        public ReplayCommand GoUpdateCommand { get; set; }
-        public ReplayCommand GoRescueCommand { get; set; }
+        public RelayCommand GoUpdateCommand { get; set; }
+        public RelayCommand GoRescueCommand { get; set; }
         #endregion
 
         #region Construct
@@ -18,8 +18,8 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         /// </summary>
         public FlashListViewModel()
         {
-            GoUpdateCommand = new ReplayCommand(GoUpdateCommandHandler);
-            GoRescueCommand = new ReplayCommand(GoRescueCommandHandler);
+            GoUpdateCommand = new RelayCommand(GoUpdateCommandHandler);
+            GoRescueCommand = new RelayCommand(GoRescueCommandHandler);
         }
         #endregion
 

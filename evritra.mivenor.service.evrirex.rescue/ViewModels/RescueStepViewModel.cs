@@ -30,7 +30,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
         {
             StepComboBoxItemSource = new ObservableCollection<ListBoxItemViewModel>();
             Cache = new Dictionary<string, object>();
-            SelectionChangedCommand = new ReplayCommand(SelectionChangedCommandHandler);
+            SelectionChangedCommand = new RelayCommand(SelectionChangedCommandHandler);
         }
 
         public event EventHandler<ConditionMatchedEventArgs> ConditionMatched;

@@ -83,7 +83,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ViewModels
                 MouseOverForeground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#036ee2")),
                 Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#2986ff")),
                 FontSize = Convert.ToDouble(new FontSizeConverter().ConvertFromString("9pt")),
-                ClickCommand = new ReplayCommand(RescueButtonClickCommandHandler),
+                ClickCommand = new RelayCommand(RescueButtonClickCommandHandler),
                 Tag="Rescue",
                 Content = "Rescue",
                 IsEnabled=false

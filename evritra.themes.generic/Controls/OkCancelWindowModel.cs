@@ -53,14 +53,14 @@ namespace evritra.themes.generic.Controls
         /// <summary>
         /// Fills the view model and makes the window; vm is the view model it shows.
         /// </summary>
-        public EvritraPopupWindow CreateWindow(string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge, out OKCancelViewModel vm)
+        public EvritraPopupWindow CreateWindow(string title, string content, string cancelButtonText, string okButtonText, ImageSource image, out OKCancelViewModel vm)
         {
             vm = this.ViewModel as OKCancelViewModel;
             vm.Title = title;
             vm.Content = content;
             vm.CancelButtonText = cancelButtonText;
             vm.OKButtonText = okButtonText;
-            vm.ContentIconImageSource = iamge;
+            vm.ContentIconImageSource = image;
 
             return CreateWindow();
         }
@@ -68,10 +68,10 @@ namespace evritra.themes.generic.Controls
         /// <summary>
         /// As above, with the window owned by the window of ownerHandler.
         /// </summary>
-        public EvritraPopupWindow CreateWindow(IntPtr ownerHandler, string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge)
+        public EvritraPopupWindow CreateWindow(IntPtr ownerHandler, string title, string content, string cancelButtonText, string okButtonText, ImageSource image)
         {
             OKCancelViewModel vm;
-            var win = CreateWindow(title, content, cancelButtonText, okButtonText, iamge, out vm);
+            var win = CreateWindow(title, content, cancelButtonText, okButtonText, image, out vm);
             new WindowInteropHelper(win).Owner = ownerHandler;
             return win;
         }
@@ -96,14 +96,14 @@ namespace evritra.themes.generic.Controls
             // Read after ShowDialog returns, so the result reflects the button the user pressed.
             return vm.IsOKResult;
         }
-        public bool ShowDialog(string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge)
+        public bool ShowDialog(string title, string content, string cancelButtonText, string okButtonText, ImageSource image)
         {
             var vm = this.ViewModel as OKCancelViewModel;
             vm.Title = title;
             vm.Content = content;
             vm.CancelButtonText = cancelButtonText;
             vm.OKButtonText = okButtonText;
-            vm.ContentIconImageSource = iamge;
+            vm.ContentIconImageSource = image;
 
             var win = CreateWindow();
             if (win.Owner == null)
@@ -118,14 +118,14 @@ namespace evritra.themes.generic.Controls
         /// Shows modally over a native window handle instead of a WPF owner; forceEnable is passed
         /// through to DialogWindowHelper.
         /// </summary>
-        public bool ShowDialog(System.IntPtr ownerHandler, string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge,bool forceEnable = true)
+        public bool ShowDialog(System.IntPtr ownerHandler, string title, string content, string cancelButtonText, string okButtonText, ImageSource image,bool forceEnable = true)
         {
             var vm = this.ViewModel as OKCancelViewModel;
             vm.Title = title;
             vm.Content = content;
             vm.CancelButtonText = cancelButtonText;
             vm.OKButtonText = okButtonText;
-            vm.ContentIconImageSource = iamge;
+            vm.ContentIconImageSource = image;
 
             CustomWindow = CreateWindow();
             DialogWindowHelper.ShowDialog(this.CustomWindow, ownerHandler, forceEnable);
@@ -136,14 +136,14 @@ namespace evritra.themes.generic.Controls
         /// Modeless: returns at once with the open window, so the caller must watch the view model
         /// or window for the answer.
         /// </summary>
-        public EvritraPopupWindow Show(string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge)
+        public EvritraPopupWindow Show(string title, string content, string cancelButtonText, string okButtonText, ImageSource image)
         {
             var vm = this.ViewModel as OKCancelViewModel;
             vm.Title = title;
             vm.Content = content;
             vm.CancelButtonText = cancelButtonText;
             vm.OKButtonText = okButtonText;
-            vm.ContentIconImageSource = iamge;
+            vm.ContentIconImageSource = image;
 
             var win = CreateWindow();
             win.ShowInTaskbar = false;
@@ -155,14 +155,14 @@ namespace evritra.themes.generic.Controls
         /// Same as Show, but also hands back this instance's view model, whose IsOKResult can be
         /// read once the window closes.
         /// </summary>
-        public EvritraPopupWindow Show(string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge, ref OKCancelViewModel vm)
+        public EvritraPopupWindow Show(string title, string content, string cancelButtonText, string okButtonText, ImageSource image, ref OKCancelViewModel vm)
         {
             vm = this.ViewModel as OKCancelViewModel;
             vm.Title = title;
             vm.Content = content;
             vm.CancelButtonText = cancelButtonText;
             vm.OKButtonText = okButtonText;
-            vm.ContentIconImageSource = iamge;
+            vm.ContentIconImageSource = image;
 
             var win = CreateWindow();
             win.ShowInTaskbar = false;
@@ -174,14 +174,14 @@ namespace evritra.themes.generic.Controls
         /// Also returns the window through win, which equals CustomWindow, so the caller can reach
         /// it after the modal call returns.
         /// </summary>
-        public void ShowDialog(System.IntPtr ownerHandler, string title, string content, string cancelButtonText, string okButtonText, ImageSource iamge, ref OKCancelViewModel vm, ref EvritraPopupWindow win)
+        public void ShowDialog(System.IntPtr ownerHandler, string title, string content, string cancelButtonText, string okButtonText, ImageSource image, ref OKCancelViewModel vm, ref EvritraPopupWindow win)
         {
             vm = this.ViewModel as OKCancelViewModel;
             vm.Title = title;
             vm.Content = content;
             vm.CancelButtonText = cancelButtonText;
             vm.OKButtonText = okButtonText;
-            vm.ContentIconImageSource = iamge;
+            vm.ContentIconImageSource = image;
 
             win = this.CustomWindow = CreateWindow();
             this.CustomWindow.ShowInTaskbar = false;

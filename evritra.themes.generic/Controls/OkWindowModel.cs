@@ -45,13 +45,13 @@ namespace evritra.themes.generic.Controls
         /// Fills the view model and makes the window, owned by the window of ownerHandler. With
         /// forceEnable the owner is enabled again when the window closes, as ShowDialog does.
         /// </summary>
-        public EvritraPopupWindow CreateWindow(System.IntPtr ownerHandler, string title, string content, string okButtonText, ImageSource iamge, bool forceEnable)
+        public EvritraPopupWindow CreateWindow(System.IntPtr ownerHandler, string title, string content, string okButtonText, ImageSource image, bool forceEnable)
         {
             var vm = this.ViewModel as OKViewModel;
             vm.Title = title;
             vm.Content = content;
             vm.OKButtonText = okButtonText;
-            vm.ContentIconImageSource = iamge;
+            vm.ContentIconImageSource = image;
 
             var win = CreateWindow();
             new WindowInteropHelper(win).Owner = ownerHandler;
@@ -65,13 +65,13 @@ namespace evritra.themes.generic.Controls
         /// <summary>
         /// An OK-only notice has no other outcome, so this returns true once the dialog has closed.
         /// </summary>
-        public bool ShowDialog(System.IntPtr ownerHandler, string title, string content, string okButtonText, ImageSource iamge, bool forceEnable = true)
+        public bool ShowDialog(System.IntPtr ownerHandler, string title, string content, string okButtonText, ImageSource image, bool forceEnable = true)
         {
             var vm = this.ViewModel as OKViewModel;
             vm.Title = title;
             vm.Content = content;
             vm.OKButtonText = okButtonText;
-            vm.ContentIconImageSource = iamge;
+            vm.ContentIconImageSource = image;
 
             var win = CreateWindow();
 
