@@ -19,7 +19,7 @@ namespace evritra.themes.generic.Controls
         /// "defaultOKCancelWindowTemplate" resource; if that resource is missing or not a
         /// ControlTemplate, the template is null.
         /// </summary>
-        public OkCancelWindowModel(double contentWidth, double ContentHeight) : base(contentWidth, ContentHeight)
+        public OkCancelWindowModel(double contentWidth, double contentHeight) : base(contentWidth, contentHeight)
         {
             var viewModel = GetDefaultViewModel();
             ViewModel = viewModel;

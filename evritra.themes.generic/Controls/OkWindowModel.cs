@@ -14,14 +14,13 @@ namespace evritra.themes.generic.Controls
         }
 
         /// <summary>
-        /// Same setup as OkCancelWindow, but with the "defaultOKWindowTemplate" resource; despite
-        /// its name, GetDefaultOKCancelTemplate loads the OK-only template.
+        /// Same setup as OkCancelWindow, but with the "defaultOKWindowTemplate" resource.
         /// </summary>
-        public OkWindowModel(double contentWidth, double ContentHeight) : base(contentWidth, ContentHeight)
+        public OkWindowModel(double contentWidth, double contentHeight) : base(contentWidth, contentHeight)
         {
             var viewModel = GetDefaultOKViewModel();
             ViewModel = viewModel;
-            ContentControlTemplate = GetDefaultOKCancelTemplate();
+            ContentControlTemplate = GetDefaultOKTemplate();
         }
 
         /// <summary>
@@ -36,7 +35,7 @@ namespace evritra.themes.generic.Controls
         {
             return OKViewModel.DefaultValues();
         }
-        private ControlTemplate GetDefaultOKCancelTemplate()
+        private ControlTemplate GetDefaultOKTemplate()
         {
             return ResManager.ComponentResources.SingleInstance.GetResource("defaultOKWindowTemplate") as ControlTemplate;
         }
