@@ -59,7 +59,7 @@ namespace evritra.mivenor.service.evrirex.hostproxy
     /// </summary>
     public class ConfigService
     {
-        public string getConfig(string section, string key)
+        public string GetConfig(string section, string key)
         {
             return Configurations.GetConfig(section, key);
         }

@@ -17,7 +17,7 @@ namespace evritra.mivenor.service.evrirex.rescue.ServiceProxy
         private  string webApiBaseUrl = string.Empty;
         private WebServiceProxy()
         {
-            webApiBaseUrl = HostProxy.SingleInstance.ConfigService.getConfig("AppConfig", "WebApiUrl");
+            webApiBaseUrl = HostProxy.SingleInstance.ConfigService.GetConfig("AppConfig", "WebApiUrl");
         }
         /// <summary>
         /// The single instance is created on first access, so the WebApiUrl setting is read only
