@@ -194,7 +194,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 		{
 			try
 			{
-				if (old_downloadDevice != null && (object)old_downloadDevice != device && !old_downloadDevice.CurrentRom.downloadUrl.Equals(device.CurrentRom.downloadUrl))
+				if (old_downloadDevice != null && old_downloadDevice != device && !old_downloadDevice.CurrentRom.downloadUrl.Equals(device.CurrentRom.downloadUrl))
 				{
 					controller.Stop(old_downloadDevice.CurrentRom);
 				}

@@ -65,7 +65,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
             // process: 4 bytes loads as I4, 8 bytes as I8.
             if (IntPtr.Size == 4)
             {
-                iLGenerator.Emit(OpCodes.Ldc_I4, ((IntPtr)((int)this.funProc)).ToInt32());
+                iLGenerator.Emit(OpCodes.Ldc_I4, this.funProc.ToInt32());
             }
             else
             {
@@ -74,7 +74,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.common
                     LogHelper.LogInstance.Error("OneKeyFlash.DynamicDllHelper.Invoke: PlatformNotSupportedException");
                     return null;
                 }
-                iLGenerator.Emit(OpCodes.Ldc_I8, ((IntPtr)((long)this.funProc)).ToInt64());
+                iLGenerator.Emit(OpCodes.Ldc_I8, this.funProc.ToInt64());
             }
             // The native function is assumed to use stdcall; a different convention would
             // unbalance the stack on 32-bit.
