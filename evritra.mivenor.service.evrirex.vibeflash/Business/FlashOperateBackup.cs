@@ -554,8 +554,7 @@ namespace evritra.mivenor.service.evrirex.vibeflash.Business
 
 		private void clear_ota_update_result()
 		{
-			int i = 0;
-			for (i = 0; i < Content.ota_update_result_files.Length; i++)
+			for (int i = 0; i < Content.ota_update_result_files.Length; i++)
 			{
 				AdbCmdRunner.ExecuteAdbCommandNoReturn(AdbCmdRunner.AdbShellCommand($"rm {Content.ota_update_result_files[i]}"));
 			}
